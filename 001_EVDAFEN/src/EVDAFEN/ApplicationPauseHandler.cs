@@ -1,0 +1,4 @@
+namespace EVDAFEN
+{
+	public delegate void ApplicationPauseHandler( bool pOnPause );
+}

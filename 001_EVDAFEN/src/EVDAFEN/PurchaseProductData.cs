@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace EVDAFEN
+{
+	public class PurchaseProductData
+	{
+		public string CurrencySymbol;
+		public string Price;
+	}
+}

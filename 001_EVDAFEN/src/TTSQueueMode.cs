@@ -1,0 +1,5 @@
+public enum TTSQueueMode
+{
+	Flush = 0,
+	Add = 1,
+}
