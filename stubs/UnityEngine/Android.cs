@@ -1,0 +1,47 @@
+// Stand-in for the Unity engine (UnityEngine): plain, runs the project's code on a desktop; draws nothing.
+// Android Java bridge: reached only on Android, which the stand-in never reports; calls do nothing.
+using System;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args)
+		{
+		}
+
+		public void Call(string methodName, params object[] args)
+		{
+		}
+
+		public T Call<T>(string methodName, params object[] args)
+		{
+			return default(T);
+		}
+
+		public void CallStatic(string methodName, params object[] args)
+		{
+		}
+
+		public T CallStatic<T>(string methodName, params object[] args)
+		{
+			return default(T);
+		}
+
+		public T GetStatic<T>(string fieldName)
+		{
+			return default(T);
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className)
+		{
+		}
+	}
+}
