@@ -1,5 +1,3 @@
-using Quaravel.Async;
-using Quaravel.Timers;
 using Quaravel.Marketing;
 using System.Collections.Generic;
 using UnityEngine;

@@ -7,12 +7,6 @@ using UnityEngine;
 
 namespace Quaravel
 {
-    public enum LeaderboardComparatorType
-    {
-        HigherIsBetter,
-        LowerIsBetter,
-    }
-
     /// <summary>
     /// Per-player view of one leaderboard: caches the local player's rank for each view type and
     /// routes score fetches and submissions through the manager's backend.

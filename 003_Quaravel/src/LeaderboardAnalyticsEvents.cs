@@ -51,7 +51,7 @@ namespace Quaravel
                 LeaderboardEntry currentBestRankLeaderboard = null;
                 for (int i = 0; i < ranks.Count; i++)
                 {
-                    if (ranks[i].View == LeaderboardView.Global && ranks[i].Rank < currentBestRank)
+                    if (ranks[i].View == LeaderboardViewType.Alltime && ranks[i].Rank < currentBestRank)
                     {
                         currentBestRank = ranks[i].Rank;
                         currentBestRankLeaderboard = ranks[i];

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using Quaravel.Marketing;
-using Event = Quaravel.Marketing.Event;
 using UnityEngine;
 
 namespace Quaravel

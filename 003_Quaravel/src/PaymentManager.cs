@@ -215,7 +215,7 @@ namespace Quaravel
 
 					return localUser.GetUserInfo ().Then (localUserInfo => {
 						return _paymentBackend.ProcessGoogleIAP (localUserInfo.UserId, pJSONData, pSignature, pGoogleBillingVersion).Then (pResult => {
-							if (pResult == ReceiptVerificationResult.Success)
+							if (pResult == ReceiptVerificationResult.Succeeded)
 							{
 								// Marketing hears about a success only after the backend confirms
 								// it.
@@ -258,7 +258,7 @@ namespace Quaravel
 			else
 			{
 				return _paymentBackend.VerifyGoogleIAP (pJSONData, pSignature, pGoogleBillingVersion).Then (pResult => {
-					if (pResult == ReceiptVerificationResult.Success)
+					if (pResult == ReceiptVerificationResult.Succeeded)
 					{
 						_marketingDispatcher.Dispatch (MarketingEventType.GoogleIAPSucceeded, googleEventArgs);
 					}
@@ -386,7 +386,7 @@ namespace Quaravel
 				return _connect.Users.GetLocalUser ().Then (localUser => {
 					return localUser.GetUserInfo ().Then (localUserInfo => {
 						return _paymentBackend.ProcessAppleIAP (localUserInfo.UserId, pReceipt, pCurrencyCode, pPrice, pAppleTransactionId).Then (pResult => {
-							if (pResult == ReceiptVerificationResult.Success)
+							if (pResult == ReceiptVerificationResult.Succeeded)
 							{
 								_marketingDispatcher.Dispatch (MarketingEventType.AppleIAPSucceeded, appleArgs);
 							}
@@ -423,7 +423,7 @@ namespace Quaravel
 				// only marketing and retry storage.
 				return _paymentBackend.VerifyAppleIAP (pReceipt).Then (pResult => {
 
-					if (pResult == ReceiptVerificationResult.Success)
+					if (pResult == ReceiptVerificationResult.Succeeded)
 					{
 						_marketingDispatcher.Dispatch (MarketingEventType.AppleIAPSucceeded, appleArgs);
 					}

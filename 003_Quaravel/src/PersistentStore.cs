@@ -122,7 +122,7 @@ namespace Quaravel
 					this.SaveTo(writer);
 					// GetBuffer can be longer than the data written, so the hash length comes from
 					// stream.Length rather than the buffer size.
-					byte[] hash = Crypto.MD5Bytes(stream.GetBuffer(), hashOffset: 16, hashLength: (int)stream.Length - 16); // we calculate the hash after the magic bytes.
+					byte[] hash = Crypto.MD5Bytes(stream.GetBuffer(), pOffset: 16, pLength: (int)stream.Length - 16); // we calculate the hash after the magic bytes.
 					stream.Seek(0, SeekOrigin.Begin);
 					writer.Write(hash); // now we write the preceding hash.
 				}
@@ -175,7 +175,7 @@ namespace Quaravel
 				using (BinaryReader reader = new BinaryReader(stream))
 				{
 					byte[] hash = reader.ReadBytes(16);
-					byte[] computedHash = Crypto.MD5Bytes(data, hashOffset: 16, hashLength: (int)stream.Length - 16);
+					byte[] computedHash = Crypto.MD5Bytes(data, pOffset: 16, pLength: (int)stream.Length - 16);
 
 					if (!ArrayEquals(hash, computedHash))
 					{

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Quaravel;
 using Quaravel.JSON;
-using Quaravel.Utils;
 
 namespace Quaravel
 {

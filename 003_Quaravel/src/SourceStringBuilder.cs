@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using UnityEngine;
 
 namespace Quaravel
 {
@@ -9,7 +8,7 @@ namespace Quaravel
     /// just before the next append, so Indent and Unindent called between lines still affect that
     /// line.
     /// </summary>
-    class SourceStringBuilder
+    public class SourceStringBuilder
     {
         StringBuilder _builder = new StringBuilder();
         const Char IndentCharacter = '\t';

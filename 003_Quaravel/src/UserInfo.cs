@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Quaravel.JSON;
-using Quaravel.CommandMessages.Common;
 
 namespace Quaravel {
     /// <summary>

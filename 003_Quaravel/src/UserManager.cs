@@ -97,7 +97,7 @@ namespace Quaravel
                     //Marketing event: tried to upgrade account
                     _marketingEventDispatcher.Dispatch(MarketingEventType.SimpleSignupUpgradeAttempt, new SimpleSignupUpgradeEventArgs(pResult));
                     
-                    if (pResult == SimpleSignupUpgradeResult.Upgraded)
+                    if (pResult == SimpleSignupUpgradeResult.Succeeded)
                     {
                         // The result below is returned without waiting for this refresh. The
                         // Verified flag may therefore be set after callers see Upgraded.
