@@ -17,6 +17,42 @@ public class IcyTowerAdManager : AdManager {
         _w3i = new W3iAdManager();
     }
 
+    /// <summary>
+    /// The menu that opens with an interstitial; MenuManager asks for one when it opens.
+    /// </summary>
+    public const string InterstitialMenu = "Postgame";
+
+    private static IcyTowerAdManager _gameInstance = null;
+
+    /// <summary>
+    /// The game's ad manager; Services initialises it and hands it out as the interstitial ads service.
+    /// </summary>
+    public static new IcyTowerAdManager Instance {
+        get {
+            if( _gameInstance == null ) {
+                _gameInstance = new IcyTowerAdManager();
+            }
+            return _gameInstance;
+        }
+    }
+
+    /// <summary>
+    /// Caches the first interstitial once the service is up.
+    /// </summary>
+    public void InitInterstitialAdsService() {
+        PrepareAd(InterstitialMenu, EVDAFEN.AdManager.AdType.Fullscreen);
+    }
+
+    /// <summary>
+    /// Shows a cached interstitial as the named menu opens, unless ads were turned off, and caches
+    /// the next one when it closes.
+    /// </summary>
+    public void ShowAd( string pMenuName ) {
+        if( IsAvailable && HasPreparedAd(pMenuName, EVDAFEN.AdManager.AdType.Fullscreen) ) {
+            ShowAd(pMenuName, EVDAFEN.AdManager.AdType.Fullscreen, 0, () => PrepareAd(pMenuName, EVDAFEN.AdManager.AdType.Fullscreen));
+        }
+    }
+
     public override void Initialize( string pAppId, string pAppSecret ) {
         // Only Inneractive receives the app id; W3iAdManager ignores both arguments.
         _inneractive.Initialize(pAppId, string.Empty);

@@ -55,6 +55,11 @@ namespace UnityEngine
 			return go.GetComponent(type);
 		}
 
+		public T[] GetComponents<T>()
+		{
+			return go.GetComponents<T>();
+		}
+
 		public T GetComponentInChildren<T>()
 		{
 			return go.GetComponentInChildren<T>();

@@ -132,6 +132,19 @@ namespace UnityEngine
 			return null;
 		}
 
+		public T[] GetComponents<T>()
+		{
+			List<T> found = new List<T>();
+			foreach (Component c in components)
+			{
+				if (c is T t)
+				{
+					found.Add(t);
+				}
+			}
+			return found.ToArray();
+		}
+
 		public T GetComponentInChildren<T>()
 		{
 			T[] all = GetComponentsInChildren<T>(false);

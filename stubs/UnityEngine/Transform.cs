@@ -33,7 +33,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal void SetParent(Transform newParent, bool worldPositionStays)
+		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (ReferenceEquals(newParent, _parent))
 			{

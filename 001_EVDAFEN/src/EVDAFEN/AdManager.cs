@@ -9,7 +9,7 @@ namespace EVDAFEN {
     /// Base for ad providers. It holds the player's ads-off switch, the frequency counters per
     /// location and the demographics given to providers.
     /// </summary>
-    public abstract class AdManager {
+    public abstract class AdManager : IInterstitialAdsService {
         public enum AdType {
             Banner,
             Fullscreen

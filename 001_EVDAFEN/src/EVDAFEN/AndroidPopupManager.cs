@@ -19,6 +19,7 @@ namespace EVDAFEN
 			EtceteraAndroidManager.alertButtonClickedEvent				+= OnAlertButtonClicked;
 			EtceteraAndroidManager.promptFinishedWithTextEvent			+= OnSinglePromptEntered;
 			EtceteraAndroidManager.twoFieldPromptFinishedWithTextEvent	+= OnDoublePromptEntered;
+			EtceteraAndroidManager.promptCancelledEvent					+= OnPromptCancelled;
 		}
 
 		private void	OnAlertButtonClicked(string pButton)
@@ -74,6 +75,7 @@ namespace EVDAFEN
 		public override void ShowMessageWithButton(string pTitle, string pMsg, string pBtn, MessageCallback pOnResponse)
 		{
 			_buttonLabel1		= pBtn;
+			_buttonLabel2		= null;
 			_messageCallback	= pOnResponse;
 
 			EtceteraAndroid.showAlert(pTitle, pMsg, pBtn);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace EVDAFEN
 {
-	public class GooglePlayPurchaseManager : PurchaseManager
+	public partial class GooglePlayPurchaseManager : PurchaseManager
 	{
 		private bool												_billingAvailable;
 		private List< GoogleSkuInfo >								_productInfo;
@@ -40,6 +40,8 @@ namespace EVDAFEN
 			GoogleIABManager.purchaseFailedEvent += HandlePurchaseFailed;
 			GoogleIABManager.consumePurchaseSucceededEvent += HandleConsumePurchaseSucceeded;
 			GoogleIABManager.consumePurchaseFailedEvent += HandleConsumePurchaseFailed;
+			GoogleIABManager.purchaseCompleteAwaitingVerificationEvent += HandleServicePurchaseAwaitingVerification;
+			GoogleIABManager.purchaseFailedEvent += HandleServicePurchaseFailed;
 		}
 		
 		private void HandleBillingSupported()
@@ -131,7 +133,8 @@ namespace EVDAFEN
 			
 			_currentPurchaseProductId	= null;
 			
-			this.AddToPurchaseHistoryQuantity(purchase.productId, 1);
+			// SignalPurchaseSuccess adds the pending quantity to the history, so one purchase counts once.
+			this._pendingQuantity = 1;
 			this.SignalPurchaseSuccess(purchase.productId, purchase.orderId);
 		}
 		

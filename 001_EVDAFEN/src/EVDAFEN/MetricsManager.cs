@@ -5,7 +5,7 @@ namespace EVDAFEN
     /// <summary>
     /// Adapter class for singular interface above metrics providers
     /// </summary>
-    public abstract class MetricsManager
+    public abstract class MetricsManager : IMetricsService
     {
         private static MetricsManager _instance = null;
         public static MetricsManager Instance

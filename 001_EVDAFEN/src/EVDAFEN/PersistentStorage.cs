@@ -188,7 +188,7 @@ namespace EVDAFEN
 		private void SaveValue(string pKey)
 		{
 			string strippedKey = string.Format("{0}{1}{2}", secretKey, pKey, _variables[pKey]);
-            string hash = HashUtility.MD5Sum(strippedKey);
+            string hash = Quaravel.Crypto.MD5(strippedKey);
             PlayerPrefs.SetString (GetSaveKey(pKey), hash + "|" + _variables[pKey]);
 		}
 				
@@ -220,13 +220,13 @@ namespace EVDAFEN
 						
 						if(val.IndexOf('|') > 0)
 						{
-							savedHash = val.Split('|')[0];
-							savedValue = val.Split('|')[1];
+							savedHash = val.Substring(0, val.IndexOf('|'));
+							savedValue = val.Substring(val.IndexOf('|') + 1);
 							
 							// Get hash of the value
 		                    string strippedKey = string.Format("{0}{1}{2}", secretKey, key, savedValue);
-    		                generatedHash = HashUtility.MD5Sum(strippedKey);
-							FUBARhash = FUBARLegacyHexString(HashUtility.MD5SumBytes(strippedKey));
+    		                generatedHash = Quaravel.Crypto.MD5(strippedKey);
+							FUBARhash = FUBARLegacyHexString(Quaravel.Crypto.MD5Bytes(strippedKey));
 						}
 						else
 

@@ -64,7 +64,7 @@ namespace EVDAFEN {
 		
 		public SimpleJSerializer Serialize(string pKey, ref DateTime pValue) {
 			if (_mode == SerializationMode.SerializeToJSON) {
-				_target[pKey] = (float)DateTimeExtensions.ToUnixTime(pValue);
+				_target[pKey] = (double)DateTimeExtensions.ToUnixTime(pValue);
 			} else {
 				if (_target.ContainsKey(pKey)) { pValue = DateTimeExtensions.FromJsonUnixTime(_target[pKey]); }
 			}
@@ -75,7 +75,7 @@ namespace EVDAFEN {
 			if (_mode == SerializationMode.SerializeToJSON) {
 				_target[pKey] = pValue.TotalSeconds;
 			} else {
-				if (_target.ContainsKey(pKey)) { pValue = TimeSpan.FromSeconds(_target[pKey]); }
+				if (_target.ContainsKey(pKey)) { pValue = TimeSpan.FromSeconds((double)_target[pKey]); }
 			}
 			return this;
 		}

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
+using SourceStringBuilder = Quaravel.SourceStringBuilder;
 
 namespace EVDAFEN.JSON {
 	public class JValue {
@@ -93,7 +94,7 @@ namespace EVDAFEN.JSON {
 			} else if (token == "null") {
 				// null
 				return new JValue();
-			} else if (token == "-" || StringUtility.IsNumeric(token)) {
+			} else if (token == "-" || Quaravel.StringExtensions.IsNumeric(token)) {
 				// number
 				string number = token;
 				if (token == "-") {
@@ -201,7 +202,7 @@ namespace EVDAFEN.JSON {
 						break;
 					case 'u':
 						string char32 = pTokenizer.TakeCharacters(4);
-						builder.Append(Char.ConvertFromUtf32(int.Parse(char32, NumberStyles.HexNumber)));
+						builder.Append((char)int.Parse(char32, NumberStyles.HexNumber));
 						break;
 					default:
 						ThrowError(pTokenizer, "Bad escape character");
@@ -243,7 +244,7 @@ namespace EVDAFEN.JSON {
 					pStringBuilder.Append("0");
 					Debug.LogError("Number JValue is NaN or INF");
 				} else {
-					pStringBuilder.Append(number);
+					pStringBuilder.Append(number.ToString(CultureInfo.InvariantCulture));
 				}
 				break;
 			case Type.String:
@@ -569,7 +570,7 @@ namespace EVDAFEN.JSON {
 
 		// casting
 		public static implicit operator JValue(int pValue) {
-			return new JValue((float)pValue);
+			return new JValue((double)pValue);
 		}
 		
 		public static implicit operator JValue(float pValue) {
