@@ -47,7 +47,7 @@ public class CommonInitialization : MonoBehaviour
 						string pid = json["productId"].ToString();
 						// Results other than success or failure leave the product's status
 						// unchanged.
-						if (pReconcileAttempts[i].Result== ReceiptVerificationResult.SUCCESS)
+						if (pReconcileAttempts[i].Result== ReceiptVerificationResult.Succeeded)
 						{
 							iapService.SetProductVerificationStatus(pid,true);
 							IcyTowerClassicProduct product = IcyTowerClassicProduct.GetProduct(pid);
@@ -55,7 +55,7 @@ public class CommonInitialization : MonoBehaviour
 							// the popup.
 							if (product!=null) recoveredIDs.Add(product);
 						}
-						else if (pReconcileAttempts[i].Result== ReceiptVerificationResult.FAILURE)
+						else if (pReconcileAttempts[i].Result== ReceiptVerificationResult.Failed)
 						{
 							// no valid token for that item, remove from database
 							iapService.SetProductVerificationStatus(pid,false);
@@ -89,7 +89,7 @@ public class CommonInitialization : MonoBehaviour
 		else 
 		{
 			Debug.Log("Initing Ads");
-			IcyTowerClassicAdsManager.Instance.InitInterstitialAdsService();
+			IcyTowerAdManager.Instance.InitInterstitialAdsService();
 		}
 	}
 	
@@ -120,11 +120,11 @@ public class CommonInitialization : MonoBehaviour
 																										 unverifiedProduct.CurrencyCode,
 																										 true).Then(delegate(ReceiptVerificationResult pResult)
 					{
-						if(pResult == ReceiptVerificationResult.SUCCESS) 
+						if(pResult == ReceiptVerificationResult.Succeeded) 
 						{
 							iapService.SetProductVerificationStatus(unverifiedProduct, true);
 						}
-						else if(pResult == ReceiptVerificationResult.FAILURE) 
+						else if(pResult == ReceiptVerificationResult.Failed) 
 						{
 							Debug.LogError("Receipt verification for Google failed! Possible hack detected");
 							iapService.SetProductVerificationStatus(unverifiedProduct, false);

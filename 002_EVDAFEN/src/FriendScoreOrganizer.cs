@@ -30,7 +30,7 @@ public class FriendScoreOrganizer : MonoBehaviour
         {
             // The scores arrive later, so the list stays null until then and no icons are
             // generated; RefillIcons checks for null.
-            QuaravelManager.Instance.GetScores(HighscoreCategory.FLOOR, LeaderboardViewType.KNOWN).Wait((List<LeaderboardEntry> entries) =>
+            QuaravelManager.Instance.GetScores(HighscoreCategory.FLOOR, LeaderboardViewType.Contacts).Wait((List<LeaderboardEntry> entries) =>
             {
                 _allSortedEntries = entries;
                 // Ascending by floor, so the lowest floors come first and are the first to be

@@ -65,16 +65,16 @@ public class GameController : MonoBehaviour
 		_player = PlayerClass;
 		_player.Game = this;
 
-		EVDAFEN.Timer.ApplicationPaused += HandleApplicationPause;
+		Quaravel.Timer.ApplicationPaused += HandleApplicationPause;
 		_gameIsRunning = false;
 		
 		// we have to delay this restart so it craetes new instancese of the pool instances
-		EVDAFEN.Timer.Delay(0.1f, RestartGame);
+		Quaravel.Timer.Delay(0.1f, RestartGame);
 	}
 
 	private void OnDestroy()
 	{
-		EVDAFEN.Timer.ApplicationPaused -= HandleApplicationPause;
+		Quaravel.Timer.ApplicationPaused -= HandleApplicationPause;
 	}
 
 	private void HandleApplicationPause ()
@@ -182,7 +182,7 @@ public class GameController : MonoBehaviour
 
 		// Scrolling, the clock and the player resume only after the HUD tween-in finishes, and the
 		// player reappears 280 px below the camera.
-		EVDAFEN.Timer.Delay(MenuManager.Instance.MenuSettings.TweenInTime, ()=>
+		Quaravel.Timer.Delay(MenuManager.Instance.MenuSettings.TweenInTime, ()=>
 		{
 			_camera.StartScrolling();
 			Clock.StartClock();

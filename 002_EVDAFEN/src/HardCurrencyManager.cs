@@ -1,5 +1,6 @@
 using System;
 using EVDAFEN;
+using Quaravel;
 using UnityEngine;
 
 /// <summary>

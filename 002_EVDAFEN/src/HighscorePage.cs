@@ -119,14 +119,14 @@ public class HighscorePage : MonoBehaviour {
 				
 				// A daily or weekly view only shows the local best if the player actually played
 				// in that period.
-				if ((view == LeaderboardViewType.TODAY && !PlayerStats.PlayedToday) ||
-				    (view == LeaderboardViewType.WEEK && !PlayerStats.PlayedThisWeek))
+				if ((view == LeaderboardViewType.Daily && !PlayerStats.PlayedToday) ||
+				    (view == LeaderboardViewType.Weekly && !PlayerStats.PlayedThisWeek))
 				{
 					shouldIncludeLocalEntry = false;
 				}
 
 				// Asks for the single top local entry for this category.
-				List<EVDAFEN.LeaderboardEntry> localLeaderboardEntries = ItcHighscores.Instance.LocalBoard.GetScoresSync(category.LeaderboardId, 1, 0, 0);
+				List<EVDAFEN.LeaderboardManager.LeaderboardEntry> localLeaderboardEntries = ItcHighscores.Instance.LocalBoard.GetScoresSync(category.LeaderboardId, 1, 0, 0);
 				
 				// Without user info there is no name or id to show, so the local row is skipped.
 				if (localLeaderboardEntries.Count > 0 && shouldIncludeLocalEntry && userInfo != null)

@@ -1,5 +1,6 @@
 using UnityEngine;
 using EVDAFEN;
+using Quaravel;
 
 /// <summary>
 /// Tampering warning popup; only one can be open at a time and callers wait on the returned Async.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using EVDAFEN;
+using Quaravel;
 
 /// <summary>
 /// Purchase error popup with a wait-until-later path and an optional try-again path.

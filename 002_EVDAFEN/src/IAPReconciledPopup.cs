@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using EVDAFEN;
+using Quaravel;
 
 /// <summary>
 /// Shows the total tokens granted by purchases that were restored; one open at a time.

@@ -1,4 +1,5 @@
 using EVDAFEN;
+using Quaravel;
 using UnityEngine;
 
 public class IcyTowerAchievements
@@ -283,7 +284,7 @@ public class IcyTowerAchievements
         if (getJumpaholicPercent() == 100 && !HasSeenJumpaholic)
         {
            // The summary banner reuses the million-floor award's icon.
-           AchievementScroller.Show(_millionFloor.IconName, "achievement.jumpaholic.description".Localize(), "achievement.jumpaholic.name".Localize(), getJumpaholicPercent());
+           AchievementScroller.Show(_millionFloor.IconName, "achievement.jumpaholic.description", "achievement.jumpaholic.name", getJumpaholicPercent());
             HasSeenJumpaholic = true;
         }
     }

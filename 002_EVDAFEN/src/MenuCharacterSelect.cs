@@ -40,7 +40,7 @@ public class MenuCharacterSelect : MonoBehaviour
         {
             // Delayed so the list's pointer sprite and layout exist before pointing at the first
             // entry.
-            EVDAFEN.Timer.Delay(0.1f, () => {
+            Quaravel.Timer.Delay(0.1f, () => {
                 ButtonList.PointAt(0);
             });
         }
@@ -67,7 +67,7 @@ public class MenuCharacterSelect : MonoBehaviour
 	
 	private void OnSelectedButton(string pButtonName)
     {
-		EVDAFEN.PersistentStore.GetInstance("Character").Set("SelectedCharacter", pButtonName);
+		Quaravel.PersistentStore.GetInstance("Character").Set("SelectedCharacter", pButtonName);
 
         MenuManager.Instance.GotoSceneInstantly("game");
     }

@@ -44,7 +44,7 @@ public class MenuCredits : MonoBehaviour
         {
             // The short delay lets the list lay out its buttons before the pointer is placed on
             // the first one.
-            EVDAFEN.Timer.Delay(0.1f, () =>
+            Quaravel.Timer.Delay(0.1f, () =>
             {
                 ButtonList.PointAt(0);
             });

@@ -70,7 +70,7 @@ public class MenuDebug : MonoBehaviour
         // Delayed so the pointer targets "Back" after the rebuilt list exists.
         if (EVDAFEN.InputUtility.ShouldPointerBeEnabledByDefault)
         {
-            EVDAFEN.Timer.Delay(0.1f, () =>
+            Quaravel.Timer.Delay(0.1f, () =>
             {
                 ButtonList.PointAt("Back");
             });

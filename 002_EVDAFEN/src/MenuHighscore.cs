@@ -109,7 +109,7 @@ public class MenuHighscore : MonoBehaviour
         _friendsPage.GetComponentInChildren<Spinner>().GetComponent<Renderer>().enabled = true;
         _friendsPage.AddTopHeader(Quaravel.Localisation.LocalisationManager.Instance.GetTextValue("hs.quaravel.friends"));
 		_friendsPage.AddTopMenu().SelectCategory( _currentHighscoreCategory );
-		_friendsPage.PopulateScores(_currentHighscoreCategory, Quaravel.LeaderboardViewType.Friends);
+		_friendsPage.PopulateScores(_currentHighscoreCategory, Quaravel.LeaderboardViewType.Contacts);
 
         if (_dailyPage == null)
         {
@@ -120,7 +120,7 @@ public class MenuHighscore : MonoBehaviour
         _dailyPage.GetComponentInChildren<Spinner>().GetComponent<Renderer>().enabled = true;
         _dailyPage.AddTopHeader(Quaravel.Localisation.LocalisationManager.Instance.GetTextValue("hs.quaravel.daily"));
         _dailyPage.AddTopMenu().SelectCategory( _currentHighscoreCategory );
-        _dailyPage.PopulateScores(_currentHighscoreCategory, Quaravel.LeaderboardViewType.Day);
+        _dailyPage.PopulateScores(_currentHighscoreCategory, Quaravel.LeaderboardViewType.Daily);
 
         if (_weeklyPage == null)
         {
@@ -131,7 +131,7 @@ public class MenuHighscore : MonoBehaviour
         _weeklyPage.GetComponentInChildren<Spinner>().GetComponent<Renderer>().enabled = true;
         _weeklyPage.AddTopHeader(Quaravel.Localisation.LocalisationManager.Instance.GetTextValue("hs.quaravel.weekly"));
         _weeklyPage.AddTopMenu().SelectCategory( _currentHighscoreCategory );
-        _weeklyPage.PopulateScores(_currentHighscoreCategory, Quaravel.LeaderboardViewType.Week);
+        _weeklyPage.PopulateScores(_currentHighscoreCategory, Quaravel.LeaderboardViewType.Weekly);
 
         if (_allTimePage == null)
         {
@@ -142,7 +142,7 @@ public class MenuHighscore : MonoBehaviour
         _allTimePage.GetComponentInChildren<Spinner>().GetComponent<Renderer>().enabled = true;
         _allTimePage.AddTopHeader(Quaravel.Localisation.LocalisationManager.Instance.GetTextValue("hs.quaravel.alltime"));
         _allTimePage.AddTopMenu().SelectCategory( _currentHighscoreCategory );
-        _allTimePage.PopulateScores(_currentHighscoreCategory, Quaravel.LeaderboardViewType.AllTimes);
+        _allTimePage.PopulateScores(_currentHighscoreCategory, Quaravel.LeaderboardViewType.Alltime);
     }
 
     /// <summary>
@@ -185,7 +185,7 @@ public class MenuHighscore : MonoBehaviour
 
         if (InputUtility.ShouldPointerBeEnabledByDefault)
         {
-            EVDAFEN.Timer.Delay(0.1f, () =>
+            Quaravel.Timer.Delay(0.1f, () =>
             {
                 ButtonList.PointAt(0);
             });

@@ -156,9 +156,9 @@ public class MenuInstructions : MonoBehaviour
         return "ScreenInstructions" + (_currentPageIndex + 1).ToString();
     }
 
-    public EVDAFEN.Async GoToPage(int pIndex, bool instant)
+    public Quaravel.Async GoToPage(int pIndex, bool instant)
     {
-        var ret = new EVDAFEN.Async();
+        var ret = new Quaravel.Async();
 
         // Early out cases.
         if (pIndex < 0 || pIndex >= Pages.Length)
@@ -184,7 +184,7 @@ public class MenuInstructions : MonoBehaviour
             QuaravelDisonnected.gameObject.SetActive(true);
             QuaravelNotUpgraded.gameObject.SetActive(false);
         }
-		else if( QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == Quaravel.UserAccountType.Standard )
+		else if( QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == Quaravel.UserAccountType.Unverified )
         {
             QuaravelConnected.gameObject.SetActive(false);
             QuaravelDisonnected.gameObject.SetActive(false);

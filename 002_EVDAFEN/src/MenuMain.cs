@@ -121,7 +121,7 @@ public class MenuMain : MonoBehaviour
 				ButtonList.AddQuaravelButton(Btn_Quaravel, LocalisationManager.Instance.GetTextValue("mm.quaravel"));
 				TipText.SetNewLocalisedKey("mm.quaravel.tip");
 			}
-			else if(EVDAFEN.QuaravelManager.Instance.UserInfo != null && EVDAFEN.QuaravelManager.Instance.UserInfo.AccountType == Quaravel.UserAccountType.ACCOUNT_SIMPLE_SIGNUP)
+			else if(EVDAFEN.QuaravelManager.Instance.UserInfo != null && EVDAFEN.QuaravelManager.Instance.UserInfo.AccountType == Quaravel.UserAccountType.Unverified)
 			{
 				ButtonList.AddQuaravelButton(Btn_Quaravel, LocalisationManager.Instance.GetTextValue("mm.quaravel.upgrade"));
 				TipText.SetNewLocalisedKey("mm.quaravel.upgrade.tip");
@@ -152,7 +152,7 @@ public class MenuMain : MonoBehaviour
         // up 1.5 from the original position.
         MenuContainer.localPosition = _originalPosition + Vector3.up * (ButtonList.Height + 0.3f);
         if (EVDAFEN.InputUtility.ShouldPointerBeEnabledByDefault)
-            EVDAFEN.Timer.Delay(0.1f, () => ButtonList.PointAt(Btn_Play));
+            Quaravel.Timer.Delay(0.1f, () => ButtonList.PointAt(Btn_Play));
     }
 
     void OnFriendsScoresRefreshed()
@@ -299,7 +299,7 @@ public class MenuMain : MonoBehaviour
 				// Rebuilt whatever the result so the button label and tip follow the new
 				// authorization state.
 				Rebuild();
-				if (AuthorizationResult.AUTHORIZATION_SUCCESS == result)
+				if (AuthorizationResult.Granted == result)
 				{
 					Ticker.Clear();
 					ClearAndAddStandardTickerMessages();
@@ -308,11 +308,11 @@ public class MenuMain : MonoBehaviour
 			});
 
 		}
-		else if (EVDAFEN.QuaravelManager.Instance.UserInfo != null && EVDAFEN.QuaravelManager.Instance.UserInfo.AccountType == Quaravel.UserAccountType.ACCOUNT_SIMPLE_SIGNUP)
+		else if (EVDAFEN.QuaravelManager.Instance.UserInfo != null && EVDAFEN.QuaravelManager.Instance.UserInfo.AccountType == Quaravel.UserAccountType.Unverified)
 		{
 			EVDAFEN.QuaravelManager.Instance.UpgradeSimpleSignupAccount().Wait(pResult =>
 			{
-				if (pResult == SimpleSignupUpgradeResult.ACCOUNT_UPGRADED)
+				if (pResult == SimpleSignupUpgradeResult.Succeeded)
 				{
 					Rebuild();
 				}

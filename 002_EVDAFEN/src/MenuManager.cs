@@ -305,7 +305,7 @@ public class MenuManager : MonoBehaviour {
 
         if (menu != null && menu.name == "Postgame") {
 
-            IcyTowerClassicAdsManager.Instance.ShowAd(menu.name);
+            IcyTowerAdManager.Instance.ShowAd(menu.name);
 
         }
 

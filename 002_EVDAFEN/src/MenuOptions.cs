@@ -99,7 +99,7 @@ public class MenuOptions : MonoBehaviour
 
         ButtonList.AddMenuButton("Back", LocalisationManager.Instance.GetTextValue("gn.back"), "MainMenu");
         if (EVDAFEN.InputUtility.ShouldPointerBeEnabledByDefault)
-            EVDAFEN.Timer.Delay(0.1f, () => ButtonList.PointAt("Back"));
+            Quaravel.Timer.Delay(0.1f, () => ButtonList.PointAt("Back"));
 
 
         // Done only once, because each rebuild would otherwise keep moving the list up and adding

@@ -29,7 +29,7 @@ public class MenuPause : MonoBehaviour
         ButtonList.AddResponseButton(Btn_Menu, Quaravel.Localisation.LocalisationManager.Instance.GetTextValue("p.quit"));
 
         if (EVDAFEN.InputUtility.ShouldPointerBeEnabledByDefault)
-            EVDAFEN.Timer.Delay(0.1f, () => ButtonList.PointAt(0));
+            Quaravel.Timer.Delay(0.1f, () => ButtonList.PointAt(0));
 
         MenuContainer.localPosition += Vector3.up * (ButtonList.Height + 0.3f);
         MenuContainer.gameObject.AddComponent<BoxCollider>();

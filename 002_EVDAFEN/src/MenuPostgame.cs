@@ -156,7 +156,7 @@ public class MenuPostgame : MonoBehaviour
 		{
 			sharetext.SetNewLocalisedKey("pg.share.quaravel.connect");
 		}
-		else if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.Simple)
+		else if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.Unverified)
 		{
 			sharetext.SetNewLocalisedKey("pg.share.quaravel.upgrade");
 		}
@@ -209,9 +209,9 @@ public class MenuPostgame : MonoBehaviour
 				// success, so a failed or cancelled connect keeps the "connect" text.
 				QuaravelManager.Instance.Connect().Wait(pAuthResult => 
 				{
-					if (pAuthResult == AuthorizationResult.Success)
+					if (pAuthResult == AuthorizationResult.Granted)
 					{
-						if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.Simple)
+						if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.Unverified)
 						{
 							_shareOnQuaravelButton.GetComponentInChildren<DynamicFont>().SetNewLocalisedKey("pg.share.quaravel.upgrade");
 						}
@@ -222,12 +222,12 @@ public class MenuPostgame : MonoBehaviour
 					}
 				});
 			}
-			else if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.Simple)
+			else if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.Unverified)
 			{
 				// Only a successful upgrade switches the label to the share message. Any other
 				// result leaves the upgrade prompt in place.
 				QuaravelManager.Instance.UpgradeSimpleSignupAccount().Wait(pResult => {
-					if (pResult == SimpleSignupUpgradeResult.Success) _shareOnQuaravelButton.GetComponentInChildren<DynamicFont>().SetNewLocalisedKey("pg.share.quaravel.msg");
+					if (pResult == SimpleSignupUpgradeResult.Succeeded) _shareOnQuaravelButton.GetComponentInChildren<DynamicFont>().SetNewLocalisedKey("pg.share.quaravel.msg");
 				});
 			}
 			else

@@ -124,7 +124,7 @@ public class MenuShop : MonoBehaviour
 	{
 		if (QuaravelManager.Instance.IsAuthorized)
 		{
-			if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.LoggedInSimple)
+			if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.Unverified)
 			{
 				NoProgressBarText.SetNewLocalisedKey("shop.quaravel.upgrade");
 				NoProgressBarText.gameObject.SetActive(true);
@@ -273,13 +273,13 @@ public class MenuShop : MonoBehaviour
 							// Tokens are granted only after the server accepts the receipt, then
 							// the product is consumed so it can be bought again.
 							QuaravelManager.Instance.Connection.Payments.ProcessGoogleIAPReceipt(result.JSONData, result.Signature, result.GoogleBillingVersion, result.Price, result.CurrencyCode, false).Wait(delegate(ReceiptVerificationResult pVerifyResult) {
-								if (pVerifyResult == ReceiptVerificationResult.Success) {
+								if (pVerifyResult == ReceiptVerificationResult.Succeeded) {
 									Services.GetService<IInAppPurchasingService>().SetProductVerificationStatus(result, true);
 									Debug.Log("Purchasing " + product.SKU + ": Success");
 									HardCurrencyManager.Instance.Earn(product.tokens);
 									Services.GetService<IInAppPurchasingService>().Consume(product.SKU);
 								}
-								else if (pVerifyResult == ReceiptVerificationResult.ReceiptInvalid) {
+								else if (pVerifyResult == ReceiptVerificationResult.Failed) {
 									// Inform the user that they probably have some double purchases
 									// that need to be refunded
 									Services.GetService<IInAppPurchasingService>().SetProductVerificationStatus(result, false);
@@ -288,7 +288,7 @@ public class MenuShop : MonoBehaviour
 									Services.GetService<IInAppPurchasingService>().Consume(product.SKU);
 									IAPCheatPopup.Show();
 								}
-								else if (pVerifyResult == ReceiptVerificationResult.VerificationFailed) {
+								else if (pVerifyResult == ReceiptVerificationResult.Error) {
 									// A failed verification is not consumed, leaving it for
 									// TryReconcilePurchases to retry.
 									ShowIAPErrorPopup();
@@ -312,8 +312,8 @@ public class MenuShop : MonoBehaviour
 	}
 
 	static void ShowIAPErrorPopup() {
-		EVDAFEN.Async asyncResult = new EVDAFEN.Async();
-		IAPErrorPopup.Show(new EVDAFEN.Async(), asyncResult);
+		Quaravel.Async asyncResult = new Quaravel.Async();
+		IAPErrorPopup.Show(new Quaravel.Async(), asyncResult);
 		asyncResult.Wait(delegate {
 			MenuShop.TryReconcilePurchases().Wait(delegate(bool? pWasSuccess) {
 				// Loops the error popup for as long as reconciliation still reports a verification
@@ -345,7 +345,7 @@ public class MenuShop : MonoBehaviour
 				MenuManager.Instance.GotoMenu("Shop");
 			});
 		}
-		else if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.LoggedInSimple)
+		else if (QuaravelManager.Instance.UserInfo != null && QuaravelManager.Instance.UserInfo.AccountType == UserAccountType.Unverified)
 		{
 			QuaravelManager.Instance.UpgradeSimpleSignupAccount().Wait(delegate(SimpleSignupUpgradeResult pResult) {
 				MenuManager.Instance.GotoMenu("Shop");
@@ -374,7 +374,7 @@ public class MenuShop : MonoBehaviour
 				for (int i = 0; i < pReconcileAttempts.Count; ++i) {
 					JValue responseJSON = JValue.Parse(pReconcileAttempts[i].JSONData);
 					string sku = responseJSON["productId"].ToString();
-					if (pReconcileAttempts[i].Result == ReceiptVerificationResult.Success) {
+					if (pReconcileAttempts[i].Result == ReceiptVerificationResult.Succeeded) {
 						iapService.SetProductVerificationStatus(sku, true);
 						IcyTowerClassicProduct product = IcyTowerClassicProduct.GetProduct(sku);
 						// A verified receipt for an unknown product is marked verified but not
@@ -384,11 +384,11 @@ public class MenuShop : MonoBehaviour
 							succeededReconciledProducts.Add(product);
 						}
 					}
-					else if (pReconcileAttempts[i].Result == ReceiptVerificationResult.ReceiptInvalid) {
+					else if (pReconcileAttempts[i].Result == ReceiptVerificationResult.Failed) {
 						iapService.SetProductVerificationStatus(sku, false);
 						iapService.Consume(sku);
 					}
-					else if (pReconcileAttempts[i].Result == ReceiptVerificationResult.VerificationFailed) {
+					else if (pReconcileAttempts[i].Result == ReceiptVerificationResult.Error) {
 						wasSuccess = false;
 					}
 				}

@@ -60,6 +60,10 @@ public class MenuTextButton : MenuButton {
 		SetText(DynamicFont.Text, anchor);
 	}
 	
+	public tk2dTextMesh GetTextMesh() {
+		return DynamicFont.GetTextMesh();
+	}
+	
 	protected override void UpdateColor(Color c) {
 	}
 	

@@ -115,7 +115,7 @@ public class MenuTextButtonQuaravel : MenuTextButton {
 				        MenuManager.Instance.GotoMenu("MainMenu");
 				    });
 				}
-                else if (EVDAFEN.QuaravelManager.Instance.UserInfo != null && EVDAFEN.QuaravelManager.Instance.UserInfo.AccountType == Quaravel.UserAccountType.SimpleSignup)
+                else if (EVDAFEN.QuaravelManager.Instance.UserInfo != null && EVDAFEN.QuaravelManager.Instance.UserInfo.AccountType == Quaravel.UserAccountType.Unverified)
                 {
                     EVDAFEN.QuaravelManager.Instance.UpgradeSimpleSignupAccount().Wait(pResult =>
                     {

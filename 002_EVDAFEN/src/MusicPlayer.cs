@@ -1,5 +1,6 @@
 using UnityEngine;
 using EVDAFEN;
+using Quaravel;
 
 public class MusicPlayer : MonoBehaviour 
 {

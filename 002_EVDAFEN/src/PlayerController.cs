@@ -71,6 +71,11 @@ public class PlayerController : MonoBehaviour
 		// whichever comes first.
 		_highestNoCombo = -1;
 		_accumulatedComboLength = 0;
+		_jumpCount = 0;
+		_lostCombo = 0;
+		_comboStartFloor = 0;
+		_jumpStreakFloorInterval = 0;
+		_jumpStreakJumps = 0;
 		_tick = 0;
 		_rotation = 0;
 		_alive = true;
@@ -263,7 +268,7 @@ public class PlayerController : MonoBehaviour
 
 		float speed = 1;
 
-		if (DeviceInfo.IsTiltSupported && PlayerProfileRegistry.Instance.ActiveProfile.PreferredControlMethod == ControlMethods.Tilt)
+		if (DeviceInfo.IsTiltSupported && PlayerProfileRegistry.Instance.ActiveProfile.PreferredControlMethod == GameConstants.ControlMethods.Tilt)
 		{
 			// Tilt overrides the buttons only past a 0.05 dead zone. Speed ramps linearly to full
 			// at about 0.18, e.g. a tilt of 0.115 gives 0.5.
@@ -505,8 +510,8 @@ public class PlayerController : MonoBehaviour
 	private void LoseCombo()
 	{
 		Game.ComboMeter.StopCountDown();
-		// Recorded on a fall, before the combo state is cleared.
-		_lostCombo = _lastFloor.Value-_comboStartFloor;
+		// Recorded on a fall during a combo, before the combo state is cleared.
+		if (_inCombo) _lostCombo = _lastFloor.Value-_comboStartFloor;
 		_inCombo = false;
 		_numJumpsInCombo=0;		
 	}

@@ -37,7 +37,7 @@ namespace EVDAFEN
 			foreach (var promo in _activePromos)
 			{
 				JValue obj = JValue.EmptyObject;
-				promo.Serialize(new SimpleJSerializer(obj, SimpleJSerializer.SerializationMode.Serializing));
+				promo.Serialize(new SimpleJSerializer(obj, SimpleJSerializer.SerializationMode.SerializeToJSON));
 				jsonArr.Add(obj);
 			}
 			
@@ -102,7 +102,7 @@ namespace EVDAFEN
 				if ( promoJson.IsObject )
 				{
 					Promo newPromo = new Promo();
-					newPromo.Serialize( new SimpleJSerializer(promoJson, SimpleJSerializer.SerializationMode.Deserializing) );
+					newPromo.Serialize( new SimpleJSerializer(promoJson, SimpleJSerializer.SerializationMode.SerializeFromJSON) );
 					LoadPromo( newPromo );
 				}
 				else

@@ -195,7 +195,7 @@ namespace EVDAFEN
             // add ourselves with the highest floor score
             AddEntry( new Entry() { 
                 FullName = "Harold", 
-                Score =	PlayerProfileRegistry.Instance.ActiveProfile.Stats.HighestFloor, 
+                Score =	PlayerProfileRegistry.Instance.ActiveProfile.Stats.HighestFloor.Value, 
                 ProfilePicture = GetFakeProfilePicture("harold"),
                 UserId = "0000000000"
             });        
@@ -472,7 +472,7 @@ namespace EVDAFEN
             JValue jsonArr = JValue.EmptyArray;
             foreach( var entry in _allEntries )
             {
-                SimpleJSerializer j = new SimpleJSerializer(JValue.EmptyObject, SimpleJSerializer.SerializationMode.Serializing);
+                SimpleJSerializer j = new SimpleJSerializer(JValue.EmptyObject, SimpleJSerializer.SerializationMode.SerializeToJSON);
                 entry.Serialize(j);
                 jsonArr.Add(j.Object);
             }
@@ -494,7 +494,7 @@ namespace EVDAFEN
                 foreach( JValue jsonVal in jsonArr )
                 {
                     Entry entry = new Entry();
-                    entry.Serialize( new SimpleJSerializer(jsonVal, SimpleJSerializer.SerializationMode.Deserializing) );
+                    entry.Serialize( new SimpleJSerializer(jsonVal, SimpleJSerializer.SerializationMode.SerializeFromJSON) );
                     entry = AddEntry(entry);
                 }
             }

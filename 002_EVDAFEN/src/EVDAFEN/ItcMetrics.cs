@@ -33,6 +33,24 @@ namespace EVDAFEN
             QuaravelManager.Instance.Connection.Analytics.SendGameEvent(pEvent, pArgs);
         }
 
+        public static void LogEvent(string pEvent, StandardParams pParams)
+        {
+            LogEvent(pEvent, new Dictionary<string, string>(), pParams);
+        }
+
+        /// <summary>
+        /// The standard parameters go first, so a key in pArgs overrides one of the same name.
+        /// </summary>
+        public static void LogEvent(string pEvent, Dictionary<string, string> pArgs, StandardParams pParams)
+        {
+            Dictionary<string, object> args = new Dictionary<string, object>();
+            foreach (KeyValuePair<string, string> pair in GetStandardParameters(pParams).Merge(pArgs))
+            {
+                args[pair.Key] = pair.Value;
+            }
+            LogEvent(pEvent, args);
+        }
+
         public static void LogHack(string pHackedVariableName)
         {
             Dictionary<string, object> args = new Dictionary<string, object>();

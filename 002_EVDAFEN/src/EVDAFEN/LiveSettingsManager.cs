@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using JValue = EVDAFEN.JSON.JValue;
 using EVDAFEN;
+using Quaravel;
 
 
 
@@ -171,7 +172,7 @@ namespace EVDAFEN
 			// ignored.
 			if (!string.IsNullOrEmpty(liveSettingsJSONString))
 			{
-				JValue liveSettingsJSON = JValue.Parse(liveSettingsJSONString,JValue.ParseOptions.DEFAULTS);
+				JValue liveSettingsJSON = JValue.Decode(liveSettingsJSONString);
 				if (liveSettingsJSON.IsObject)
 				{
 					Serialize(new SimpleJSerializer(liveSettingsJSON,SimpleJSerializer.SerializationMode.SerializeFromJSON));
@@ -184,11 +185,11 @@ namespace EVDAFEN
 			// Nothing is saved while live settings are disabled.
 			if (!IsLiveSettingsEnabled) return;
 			
-			JValue liveSettingsJSON = new JValue();
+			JValue liveSettingsJSON = JValue.EmptyObject;
 			SimpleJSerializer liveSettingsSerializer = new SimpleJSerializer(liveSettingsJSON, SimpleJSerializer.SerializationMode.SerializeToJSON);
 			Serialize(liveSettingsSerializer);
 
-			PersistentStore.GetInstance(STORE_ID).Set("liveSettings", liveSettingsSerializer.Object.Format());
+			PersistentStore.GetInstance(STORE_ID).Set("liveSettings", liveSettingsSerializer.Object.Encode());
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Quaravel;
 
 namespace EVDAFEN
 {
@@ -46,7 +47,7 @@ namespace EVDAFEN
                 string playerProfileJsonData = PersistentStore.GetInstance(STORE_ID).GetString("player");
                 try
                 {
-                    var jValue = EVDAFEN.JSON.JValue.Parse(playerProfileJsonData);
+                    var jValue = EVDAFEN.JSON.JValue.Decode(playerProfileJsonData);
                     mActiveProfile.Serialize(new SimpleJSerializer(jValue, SimpleJSerializer.SerializationMode.SerializeFromJSON));
                 }
                 catch (Exception ex) { Debug.LogError("Failed to load player profile: " + ex.Message); }
@@ -66,9 +67,9 @@ namespace EVDAFEN
         public void SaveProfiles()
         {
             // save player profile to persistent store as serialized JSON
-            var jValue = new EVDAFEN.JSON.JValue();
+            var jValue = EVDAFEN.JSON.JValue.EmptyObject;
             mActiveProfile.Serialize(new SimpleJSerializer(jValue, SimpleJSerializer.SerializationMode.SerializeToJSON));
-            string jsonString = jValue.Format(EVDAFEN.JSON.JValue.FormatMode.Arduous);
+            string jsonString = jValue.Encode(EVDAFEN.JSON.JValue.EncodeMode.Verbose);
             PersistentStore.GetInstance(STORE_ID).Set("player", jsonString);
             PersistentStore.GetInstance(STORE_ID).Save();
             // Flushes PlayerPrefs to disk right away.

@@ -76,12 +76,12 @@ namespace EVDAFEN
 				int d = PersistentStore.GetInstance(LastPlayedPersistantStorageKey).GetInt("day");
 
 				DateTime last = new DateTime(y,m,d);
-				DateTime now = DateTime.UtcNow;
-				// Moves now back to the start of the week, keeping the time of day, since
-				// DayOfWeek.Sunday is 0: Wednesday 10:00 becomes Sunday 10:00.
+				DateTime now = DateTime.UtcNow.Date;
+				// Moves now back to midnight at the start of the week, since DayOfWeek.Sunday is 0:
+				// Wednesday becomes Sunday 00:00, so a play on that Sunday counts.
 				now -= new TimeSpan((int)now.DayOfWeek,0,0,0);
 
-				return (last-now).TotalHours>0;
+				return (last-now).TotalHours>=0;
 			}
 		}
 		

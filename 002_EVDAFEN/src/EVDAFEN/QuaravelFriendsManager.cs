@@ -51,7 +51,7 @@ namespace EVDAFEN
             {
                 return;
             }
-            QuaravelManager.Instance.GetScores(HighscoreCategory.FLOOR, LeaderboardViewType.Friends).Wait(entries =>
+            QuaravelManager.Instance.GetScores(HighscoreCategory.FLOOR, LeaderboardViewType.Contacts).Wait(entries =>
                                                                                {
 
                                                                                    // Cleared on every result, so the list only holds

@@ -44,19 +44,19 @@ namespace EVDAFEN
                 case QuaravelServer.Production:
                     _connection = new Quaravel.Connect(
                         Quaravel.HostConfiguration.ProductionHost,
-                        Quaravel.Connect.Options.RequestAvatar                        
+                        Quaravel.Connect.Options.None                        
                         );
                     break;
                 case QuaravelServer.Test:
                     _connection = new Quaravel.Connect(
                         Quaravel.HostConfiguration.TestHost,
-                        Quaravel.Connect.Options.RequestAvatar                        
+                        Quaravel.Connect.Options.None                        
                         );
                     break;
                 case QuaravelServer.Development:
                     _connection = new Quaravel.Connect(
                         Quaravel.HostConfiguration.DevelopmentHost,
-                        Quaravel.Connect.Options.RequestAvatar                        
+                        Quaravel.Connect.Options.None                        
                         );
                     break;
             }
@@ -64,6 +64,9 @@ namespace EVDAFEN
             // Logged as a warning so the chosen server stands out in the log.
             Debug.LogWarning("Using Quaravel Server: " + CustomBuildVariables<IcyTowerClassicCustomBuildVariables>.Instance.TargetServer.ToString());
 
+            // The bonuses start at the build settings' rewards; the shop may override them later.
+            _connectToQuaravelBonus = CustomBuildVariables<IcyTowerClassicCustomBuildVariables>.Instance.GoalsRewardConnect;
+            _upgradeAccountBonus = CustomBuildVariables<IcyTowerClassicCustomBuildVariables>.Instance.GoalsRewardUpgrade;
         }
 
         #endregion
@@ -236,7 +239,7 @@ namespace EVDAFEN
 
                     switch ( result )
                     {
-                        case AuthorizationResult.Approved:
+                        case AuthorizationResult.Granted:
 
                             _connection.Users.GetLocalUser()
                                 .Wait( delegate( User pUser )
@@ -262,12 +265,12 @@ namespace EVDAFEN
                                                     // and completion happens at once.
                                                     if( _userInfo.FirstConnectedUTC == _userInfo.LastConnectedUTC )
                                                     {
-                                                        QuaravelRewardPopup.Show( QuaravelRewardPopup.Goals.Connected ).Wait( () => connectAsync.Complete( AuthorizationResult.Approved ) );
+                                                        QuaravelRewardPopup.Show( QuaravelRewardPopup.Goals.Connected ).Wait( () => connectAsync.Complete( AuthorizationResult.Granted ) );
                                                     }
                                                     else
                                                     {
                                                         QuaravelRewardPopup.StoreReward( QuaravelRewardPopup.Goals.Connected );
-                                                        connectAsync.Complete( AuthorizationResult.Approved );
+                                                        connectAsync.Complete( AuthorizationResult.Granted );
                                                     }
                                                 } );
                                         }
@@ -331,7 +334,7 @@ namespace EVDAFEN
 
                     // Only Success shows the Upgraded reward, and completion waits for the popup.
                     // Any other result is passed straight through.
-                    if( result == SimpleSignupUpgradeResult.Success )
+                    if( result == SimpleSignupUpgradeResult.Succeeded )
                     {
                         QuaravelRewardPopup.Show( QuaravelRewardPopup.Goals.Upgraded ).Wait( () => upgradeAsync.Complete( result ) );
                     }

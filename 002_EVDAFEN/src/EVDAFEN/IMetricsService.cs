@@ -1,0 +1,10 @@
+namespace EVDAFEN
+{
+	/// <summary>
+	/// The analytics provider that Services hands out.
+	/// </summary>
+	public interface IMetricsService
+	{
+		void Initialize();
+	}
+}
