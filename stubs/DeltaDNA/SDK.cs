@@ -98,7 +98,7 @@ namespace Quaravel.DeltaDNA
 
 		public void RequestEngagement(string decisionPoint, Dictionary<string, object> engageParams, System.Action<Dictionary<string, object>> callback)
 		{
-			UnityEngine.Debug.Log("DeltaDNA: engagement " + decisionPoint + " " + Format(engageParams) + " answered with no parameters");
+			UnityEngine.Debug.Log("DeltaDNA: engagement " + decisionPoint + " " + Format(engageParams) + " at " + EngageURL + " answered with no parameters");
 			var response = new Dictionary<string, object>();
 			response.Add("decisionPoint", decisionPoint);
 			response.Add("parameters", new Dictionary<string, object>());
