@@ -105,7 +105,7 @@ namespace UnityEngine
 
 		public static bool isLoadingLevel { get; internal set; }
 
-		// At the end of the frame: the scene's roots go (but those kept) and its builder runs.
+		// At the end of the frame (at once between frames): the roots not kept go and the builder runs.
 		public static void LoadLevel(string name)
 		{
 			EngineHost.LoadLevel(name);
@@ -129,7 +129,7 @@ namespace UnityEngine
 
 		public static int height { get; private set; }
 
-		public static bool fullScreen { get; set; }
+		public static bool fullScreen { get; private set; }
 
 		static Screen()
 		{
@@ -165,7 +165,10 @@ namespace UnityEngine
 			get { return inFixedStep ? fixedDeltaTime : frameDelta; }
 		}
 
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime
+		{
+			get { return 0.02f; }
+		}
 
 		public static float timeScale { get; set; } = 1f;
 
@@ -181,7 +184,6 @@ namespace UnityEngine
 			now = fixedNow = realtime = 0;
 			frameDelta = 0f;
 			inFixedStep = false;
-			fixedDeltaTime = 0.02f;
 			timeScale = 1f;
 			frameCount = 0;
 		}

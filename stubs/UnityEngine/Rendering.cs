@@ -12,7 +12,7 @@ namespace UnityEngine
 
 		Material _sharedMaterial;
 		[NonSerialized]
-		Renderer _materialOwner;
+		[System.NonSerialized] Renderer _materialOwner;
 		Bounds _localBounds;
 		bool _hasLocalBounds;
 

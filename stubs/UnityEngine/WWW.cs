@@ -11,6 +11,8 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		// Loopback (the server stand-in) never goes through a proxy that the environment names.
+		static readonly HttpClient loopback = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(30) };
 
 		public WWW(string url) : this(url, null, null)
 		{
@@ -52,7 +54,7 @@ namespace UnityEngine
 						}
 					}
 				}
-				using (HttpResponseMessage response = client.Send(request))
+				using (HttpResponseMessage response = (request.RequestUri.IsLoopback ? loopback : client).Send(request))
 				{
 					bytes = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
 					responseHeaders["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
