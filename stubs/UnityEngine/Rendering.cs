@@ -12,7 +12,7 @@ namespace UnityEngine
 
 		Material _sharedMaterial;
 		[NonSerialized]
-		[System.NonSerialized] Renderer _materialOwner;
+		Renderer _materialOwner;
 		Bounds _localBounds;
 		bool _hasLocalBounds;
 
