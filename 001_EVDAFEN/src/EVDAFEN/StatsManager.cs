@@ -174,8 +174,9 @@ public class StatsManager
 				break;
 				
 			case SORT.MIN:
-				this._statistics[ id ].best = Mathf.Min( this._statistics[ id ].best, value );
-				this._statistics[ id ].last = Mathf.Min( this._statistics[ id ].last, value );
+				// A best or last of 0 is unset (new or reset): the first value is taken as it is
+				this._statistics[ id ].best = stat.best == 0 ? value : Mathf.Min( this._statistics[ id ].best, value );
+				this._statistics[ id ].last = stat.last == 0 ? value : Mathf.Min( this._statistics[ id ].last, value );
 				break;
 		}
 		
