@@ -96,6 +96,7 @@ namespace Start
 			CharacterSelect();
 			ConfirmExit();
 			RemoveAdsReminder();
+			Testing();
 		}
 
 		static void MainMenu(Ticker ticker)
@@ -243,6 +244,7 @@ namespace Start
 			GameObject quaravel = Make.Child(content, "Pack Quaravel", 0f, -0.3f);
 			Make.Sliced(quaravel, "button", 2.6f * 240f, 0.4f * 240f);
 			Make.Box(quaravel, 2.6f, 0.4f);
+			shop.TokenPackQuaravel = quaravel;
 			shop.NoProgressBarText = Make.Font(Make.Child(quaravel, "Label", -1.2f, 0f, -0.01f), 0.06f, TextAnchor.MiddleLeft, "shop.quaravel.connect");
 			shop.ProgressBarText = Make.Font(Make.Child(quaravel, "Progress Text", -1.2f, 0.07f, -0.01f), 0.06f, TextAnchor.MiddleLeft);
 			GameObject bar = Make.Child(quaravel, "Progress Bar", -1.2f, -0.1f, -0.01f);
@@ -323,6 +325,14 @@ namespace Start
 			Make.Paper(content, 2f, 1.2f);
 			MessageButton(content, "Close", 0.85f, 0.45f, "OnCloseButton", "gn.back");
 			MessageButton(content, "Remove Ads", 0f, -0.3f, "OnAdButton", "gn.ok");
+			AddMenu(content, false);
+		}
+
+		// The Scoreloop plugin's test page, drawn with OnGUI while shown.
+		static void Testing()
+		{
+			GameObject content = MenuScreen("MenuTesting");
+			content.AddComponent<MenuTestingBehaviour>();
 			AddMenu(content, false);
 		}
 
