@@ -80,7 +80,11 @@ public class CommonInitialization : MonoBehaviour
 		{
 			Debug.LogWarning("Initing Metrics - Metrics not avaialble on this platform.");
 		}
-		else Debug.Log("Initing Metrics - " + Services.GetService<IMetricsService>());
+		else
+		{
+			Debug.Log("Initing Metrics - " + Services.GetService<IMetricsService>());
+			AbsoluteRetention.TryMeasure();
+		}
 		
 		if (Services.GetService<IInterstitialAdsService>() == null)
 		{

@@ -7,6 +7,7 @@ public class ConnectDebugMenu : MonoBehaviour
 	
 	// Use this for initialization
 	void Start () {	
+		_debugUI = new DebugUI (EVDAFEN.QuaravelManager.Instance.Connection);
 	}
 	
     void Update(){

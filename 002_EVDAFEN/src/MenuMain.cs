@@ -73,9 +73,10 @@ public class MenuMain : MonoBehaviour
         ClearAndAddStandardTickerMessages();
     }
 
-    void ClearAndAddStandardTickerMessages()
+    void ClearAndAddStandardTickerMessages(bool pClear = true)
     {
-        Ticker.Clear();
+        if (pClear)
+            Ticker.Clear();
         Debug.Log("Adding standard messages");
 
         this.Ticker.AddMessage(LocalisationManager.Instance.GetTextValue("t.menu.0"));
@@ -190,6 +191,7 @@ public class MenuMain : MonoBehaviour
         }
 
         int friendsGotten = 0;
+        int load = ++_friendsLoad;
         for (int i = 0; i < EVDAFEN.QuaravelFriendsManager.Instance.FriendsWhoBeatYourScore.Count; ++i)
         {
             LeaderboardEntry entry = EVDAFEN.QuaravelFriendsManager.Instance.FriendsWhoBeatYourScore[i]; 
@@ -198,6 +200,9 @@ public class MenuMain : MonoBehaviour
             {
                 currentUser.GetAvatar().Wait(pAvatar =>
                 {
+                    // A later load has cleared the ticker for its own messages.
+                    if (load != _friendsLoad)
+                        return;
                     Texture2D Image = null;
                     if (pAvatar != null && pAvatar.HasTexture)
                     {
@@ -205,13 +210,13 @@ public class MenuMain : MonoBehaviour
                     }
                     this.Ticker.AddMessage(LocalisationManager.Instance.GetTextValue("t.facebook.friendbeatyou", entry.User.Nickname, entry.Score), Image);
                     // Counts completed avatar callbacks, which may finish in any order; the
-                    // standard hints return only once every friend's message has been added.
+                    // standard hints are added after the friends' messages once every one is in.
                     friendsGotten++;
                     // Compares against the live list count, so if the list changes while requests
                     // are pending this check may never match.
                     if (friendsGotten == EVDAFEN.QuaravelFriendsManager.Instance.FriendsWhoBeatYourScore.Count)
                     {
-                        ClearAndAddStandardTickerMessages();
+                        ClearAndAddStandardTickerMessages(false);
                     }
                 });
             });
@@ -350,6 +355,7 @@ public class MenuMain : MonoBehaviour
         }
     }
 
+    private int _friendsLoad;
     private bool _hasOriginalPosition;
     private Vector3 _originalPosition;
 }

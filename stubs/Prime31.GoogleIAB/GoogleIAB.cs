@@ -1,8 +1,10 @@
 // Stand-in for the Prime31 Google Play billing plugin (GoogleIAB): billing is supported, but a purchase is not paid
 // (purchaseFailedEvent) unless a test has set TestPayNextPurchase. A paid purchase completes with Google-style
-// purchase JSON signed for the server stand-in, and stays owned until consumed. Answers come at once.
+// purchase JSON signed for the server stand-in, and stays owned until consumed, across starts too (the device
+// keeps it in a file in the data folder). Answers come at once.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
@@ -19,10 +21,41 @@ public static class GoogleIAB
 
 	private static Dictionary<string, GooglePurchase> _owned = new Dictionary<string, GooglePurchase>();
 
+	private static string OwnedFile
+	{
+		get { return Path.Combine(Application.temporaryCachePath, "GoogleIAB.owned"); }
+	}
+
 	public static void init(string publicKey)
 	{
 		Debug.Log("GoogleIAB: init");
+		_owned.Clear();
+		if (File.Exists(OwnedFile))
+		{
+			foreach (string line in File.ReadAllLines(OwnedFile))
+			{
+				string[] parts = line.Split('\t');
+				JsonNode data = JsonNode.Parse(parts[0]);
+				GooglePurchase purchase = new GooglePurchase();
+				purchase.orderId = (string)data["orderId"];
+				purchase.productId = (string)data["productId"];
+				purchase.purchaseState = GooglePurchase.GooglePurchaseState.Purchased;
+				purchase.originalJson = parts[0];
+				purchase.signature = parts[1];
+				_owned[purchase.productId] = purchase;
+			}
+		}
 		GoogleIABManager.billingSupported();
+	}
+
+	private static void SaveOwned()
+	{
+		List<string> lines = new List<string>();
+		foreach (GooglePurchase purchase in _owned.Values)
+		{
+			lines.Add(purchase.originalJson + "\t" + purchase.signature);
+		}
+		File.WriteAllLines(OwnedFile, lines);
 	}
 
 	public static void enableLogging(bool shouldEnable)
@@ -87,6 +120,7 @@ public static class GoogleIAB
 		purchase.originalJson = data.ToJsonString();
 		purchase.signature = StandIn.Server.PurchaseSignature.Sign(purchase.originalJson);
 		_owned[sku] = purchase;
+		SaveOwned();
 
 		Debug.Log("GoogleIAB: purchased " + sku);
 		GoogleIABManager.purchaseCompleteAwaitingVerification(purchase.originalJson, purchase.signature);
@@ -102,6 +136,7 @@ public static class GoogleIAB
 			return;
 		}
 		_owned.Remove(sku);
+		SaveOwned();
 		GoogleIABManager.consumePurchaseSucceeded(purchase);
 	}
 }

@@ -382,6 +382,14 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random _random = new System.Random();
+		static int _seed;
+
+		// Setting it starts the sequence again from that seed.
+		public static int seed
+		{
+			get { return _seed; }
+			set { _seed = value; _random = new System.Random(value); }
+		}
 
 		// 0 to 1, both included.
 		public static float value { get { return (float)(_random.Next(0, 16777217) / 16777216.0); } }
