@@ -278,7 +278,7 @@ namespace EVDAFEN
                                         {
                                             // Authorization succeeded but no local user was
                                             // returned, so the caller receives Error, not
-                                            // Approved.
+                                            // Granted.
                                             connectAsync.Complete( AuthorizationResult.Error );
                                             if( loader != null ){ loader.Loading = false; }
                                         }
@@ -332,7 +332,7 @@ namespace EVDAFEN
                         loader.Loading = false;
                     }
 
-                    // Only Success shows the Upgraded reward, and completion waits for the popup.
+                    // Only Succeeded shows the Upgraded reward, and completion waits for the popup.
                     // Any other result is passed straight through.
                     if( result == SimpleSignupUpgradeResult.Succeeded )
                     {
