@@ -35,9 +35,10 @@ namespace Game.Tests
 			}
 		}
 
-		// What an earlier start left: ann's sign-in, and a token pack paid but never consumed.
+		// What an earlier start left: ann's sign-in, a token pack paid but never consumed, and a
+		// massive pack forged from its line, which the server refuses.
 		[Fact]
-		public void StartInitialisesOnceRestoresTheSignInAndCreditsAnOwnedPack()
+		public void StartInitialisesOnceRestoresTheSignInAndCreditsAnOwnedPackOnceVerified()
 		{
 			if (Sandbox.Run(this)) return;
 			TestWorld.Online();
@@ -45,6 +46,8 @@ namespace Game.Tests
 			Assert.Equal(AuthorizationResult.Granted, TestWorld.Wait(new Connect(HostConfiguration.ProductionHost, Connect.Options.None).Authorize()));
 			GoogleIAB.TestPayNextPurchase = true;
 			GoogleIAB.purchaseProduct(IcyTowerClassicProduct.TokenPackSmall.SKU);
+			string owned = Path.Combine(Application.temporaryCachePath, "GoogleIAB.owned");
+			File.AppendAllText(owned, File.ReadAllText(owned).Replace(IcyTowerClassicProduct.TokenPackSmall.SKU, IcyTowerClassicProduct.TokenPackMassive.SKU));
 			EngineHost.Quit();
 			PersistentStore.ClearCache();
 
@@ -58,7 +61,7 @@ namespace Game.Tests
 				TestWorld.Wait(() => QuaravelManager.Instance.UserInfo != null);
 				Assert.Equal("ann", QuaravelManager.Instance.UserInfo.Nickname);
 				Assert.Empty(Services.GetService<IInAppPurchasingService>().GetOwnedProducts());
-				// The start-up grant, the pack, and the day's reward once friends' scores are in.
+				// The start-up grant, the genuine pack, and the day's reward once friends' scores are in.
 				TestWorld.Wait(() => UnityEngine.Object.FindObjectOfType<FriendBoostPopup>() != null);
 				int tokens = HardCurrencyManager.Instance.Amount;
 				Assert.Equal(5 + 25 + 1, tokens);

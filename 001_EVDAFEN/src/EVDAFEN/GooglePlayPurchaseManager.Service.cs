@@ -100,22 +100,42 @@ namespace EVDAFEN
 			GoogleIAB.consumeProduct(pSKU);
 		}
 
+		/// <summary>
+		/// Purchases that the store's inventory restores are unverified, like new ones, until the
+		/// server has checked them. Runs before the inventory is signalled as restored.
+		/// </summary>
+		private void HandleServiceInventoryRestored(List<GooglePurchase> pPurchases, List<GoogleSkuInfo> pSkus)
+		{
+			foreach (GooglePurchase purchase in pPurchases)
+			{
+				if (purchase.purchaseState == GooglePurchase.GooglePurchaseState.Purchased && !_unverifiedProducts.Exists(product => product.JSONData == purchase.originalJson))
+				{
+					_unverifiedProducts.Add(NewReceipt(purchase.productId, purchase.originalJson, purchase.signature, pSkus));
+				}
+			}
+		}
+
 		private void HandleServicePurchaseAwaitingVerification(string pPurchaseData, string pSignature)
 		{
 			string sku = Quaravel.JSON.JValue.Parse(pPurchaseData)["productId"].StringValue;
-			GoogleSkuInfo info = _productInfo == null ? null : _productInfo.Find(skuInfo => skuInfo.productId == sku);
-			InAppPurchaseResult result = new InAppPurchaseResult
+			InAppPurchaseResult result = NewReceipt(sku, pPurchaseData, pSignature, _productInfo);
+			_unverifiedProducts.Add(result);
+			CompletePendingPurchase(sku, result);
+		}
+
+		private static InAppPurchaseResult NewReceipt(string pSKU, string pPurchaseData, string pSignature, List<GoogleSkuInfo> pSkus)
+		{
+			GoogleSkuInfo info = pSkus == null ? null : pSkus.Find(skuInfo => skuInfo.productId == pSKU);
+			return new InAppPurchaseResult
 			{
 				State = InAppPurchaseState.Succeeded,
-				SKU = sku,
+				SKU = pSKU,
 				JSONData = pPurchaseData,
 				Signature = pSignature,
 				GoogleBillingVersion = GoogleBillingVersion,
 				Price = info != null ? info.priceAmountMicros / 1000000f : 0f,
 				CurrencyCode = info != null ? info.priceCurrencyCode : string.Empty
 			};
-			_unverifiedProducts.Add(result);
-			CompletePendingPurchase(sku, result);
 		}
 
 		private void HandleServicePurchaseFailed(string pError)

@@ -33,6 +33,7 @@ namespace EVDAFEN
 		{
 			GoogleIABManager.billingSupportedEvent += HandleBillingSupported;
 			GoogleIABManager.billingNotSupportedEvent += HandleBillingNotSupported;
+			GoogleIABManager.queryInventorySucceededEvent += HandleServiceInventoryRestored;
 			GoogleIABManager.queryInventorySucceededEvent += HandleQueryInventorySucceeded;
 			GoogleIABManager.queryInventoryFailedEvent += HandleQueryInventoryFailed;
 			GoogleIABManager.purchaseCompleteAwaitingVerificationEvent += HandlePurchaseCompleteAwaitingVerification;
