@@ -24,11 +24,6 @@ namespace UnityEngine
 			isPlaying = clip != null;
 		}
 
-		// A one-shot sound plays beside the clip and leaves the source's state alone.
-		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
-		{
-		}
-
 		public void Stop()
 		{
 			isPlaying = false;

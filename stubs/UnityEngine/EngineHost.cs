@@ -220,11 +220,6 @@ namespace UnityEngine
 			Input.mouseHeld[button] = down;
 		}
 
-		public static void SetAxis(string axis, float value)
-		{
-			Input.axes[axis] = value;
-		}
-
 		// --- The scene ---
 
 		internal static void Register(GameObject go)

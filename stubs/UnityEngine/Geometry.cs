@@ -223,11 +223,6 @@ namespace UnityEngine
 			return Array.IndexOf(Names, layerName);
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 ? Names[layer] ?? string.Empty : string.Empty;
-		}
-
 		public static implicit operator int(LayerMask mask) { return mask._mask; }
 		public static implicit operator LayerMask(int mask) { return new LayerMask { _mask = mask }; }
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): plain, runs the project's code on a desktop; draws nothing.
-// Input: keys, mouse and axes injected through EngineHost; no touches, no accelerometer.
+// Input: keys and mouse injected through EngineHost; no axes, no touches, no accelerometer.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -53,7 +53,6 @@ namespace UnityEngine
 		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
 		internal static readonly bool[] mouseHeld = new bool[3];
-		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static Vector3 mousePositionValue;
 		static HashSet<KeyCode> current = new HashSet<KeyCode>();
 		static HashSet<KeyCode> previous = new HashSet<KeyCode>();
@@ -69,7 +68,6 @@ namespace UnityEngine
 		{
 			held.Clear();
 			pressed.Clear();
-			axes.Clear();
 			current = new HashSet<KeyCode>();
 			previous = new HashSet<KeyCode>();
 			mouseCurrent = new bool[3];
@@ -108,7 +106,7 @@ namespace UnityEngine
 
 		public static float GetAxis(string axisName)
 		{
-			return axes.TryGetValue(axisName, out float value) ? value : 0f;
+			return 0f;
 		}
 
 		public static bool GetMouseButton(int button)

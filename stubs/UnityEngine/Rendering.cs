@@ -37,16 +37,6 @@ namespace UnityEngine
 
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
-		public Material sharedMaterial
-		{
-			get { return _sharedMaterial; }
-			set
-			{
-				_sharedMaterial = value;
-				_materialOwner = null;
-			}
-		}
-
 		// The first read copies the shared material (or makes a plain one), so changes stay with this renderer.
 		public Material material
 		{

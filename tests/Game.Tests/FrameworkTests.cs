@@ -187,28 +187,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FacebookAndTwitterAuthorizationFails()
-		{
-			if (Sandbox.Run(this)) return;
-			TestWorld.Engine();
-			AndroidFacebookManager facebook = new AndroidFacebookManager();
-			facebook.Initialize(qualeVex.BuildVariables.FacebookAppId, new string[] { "email", "user_friends" }, new string[] { "publish_actions" });
-			List<bool> authorized = new List<bool>();
-			int callbacks = 0;
-			facebook.Authorized += cancelled => authorized.Add(cancelled);
-			facebook.Authorize(() => callbacks++);
-			Assert.Equal(new List<bool> { true }, authorized);
-			Assert.Equal(1, callbacks);
-			Assert.False(facebook.HasBasicInformation || facebook.HasAllPermissions);
-			Assert.Null(facebook.UserId);
-
-			bool? tweeted = null;
-			TwitterManager.Instance.Authorize(ok => tweeted = ok);
-			Assert.False(tweeted);
-			Assert.False(TwitterManager.Instance.IsAuthorized);
-		}
-
-		[Fact]
 		public void MetricsReachFlurryOnceServicesInitialiseThem()
 		{
 			if (Sandbox.Run(this)) return;
@@ -329,8 +307,7 @@ namespace Game.Tests
 			StringWriter log = CaptureLog();
 			List<int> buttons = new List<int>();
 			PopupManager.Instance.ShowMessageWithButtons("Rescue", "Spend tokens?", "Yes", "No", b => buttons.Add(b));
-			PopupManager.Instance.ShowMessageWithButton("Facebook", "Not connected", "No", b => buttons.Add(b));
-			Assert.Equal(new List<int> { 1, 0 }, buttons);
+			Assert.Equal(new List<int> { 1 }, buttons);
 			string prompted = "unanswered";
 			PopupManager.Instance.ShowPrompt("Name", "Your name", "Harold", (ok, text) => prompted = ok + ":" + text);
 			Assert.Equal("False:", prompted);

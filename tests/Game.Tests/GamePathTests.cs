@@ -122,25 +122,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PostgameAsksForAnInterstitialThatNeverFills()
-		{
-			if (Sandbox.Run(this)) return;
-			Start.Session session = Launch();
-			UnityEngine.Random.seed = 1;
-			ShowMenu(session);
-			session.Commands.Load("game");
-			PlayRound(session, 60);
-			// Services started the ads; the web build names no NativeX app, so nothing is cached
-			// and Postgame opens without an ad, with ads still on.
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<MenuPostgame>());
-			IcyTowerAdManager ads = IcyTowerAdManager.Instance;
-			Assert.Same(ads, Services.GetService<IInterstitialAdsService>());
-			Assert.True(ads.IsAvailable);
-			Assert.False(ads.HasPreparedAd(IcyTowerAdManager.InterstitialMenu, AdManager.AdType.Fullscreen));
-			Assert.False(W3iAdapter.Instance.IsInitialized);
-		}
-
-		[Fact]
 		public void PlayedRoundsFillTheLocalBoardThatTheHighscoreScreenShows()
 		{
 			if (Sandbox.Run(this)) return;

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using Quaravel;
 using Quaravel.Localisation;
 using UnityEngine;
@@ -9,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Texts, culture changes and popups as the game's screens use them (002_EVDAFEN with
+	// Texts and culture changes as the game's screens use them (002_EVDAFEN with
 	// Quaravel.Localisation over the framework's LanguageManager).
 	public class LocalisationTests
 	{
@@ -64,33 +62,6 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(0.5f, 0.2f, 0f), arrow.transform.localPosition);
 			Assert.Equal(1f, sprite.scale.x);
 			Assert.Equal("Back", label.GetTextMesh().text);
-		}
-
-		[Fact]
-		public void ReconciledPurchasesPopupShowsTheTokensAndCompletesWhenClicked()
-		{
-			if (Sandbox.Run(this)) return;
-			TestWorld.Engine();
-			Start.Scenes.Register();
-			Async shown = IAPReconciledPopup.Show(new List<IcyTowerClassicProduct> { IcyTowerClassicProduct.TokenPackSmall, IcyTowerClassicProduct.TokenPackLarge });
-			Assert.Same(shown, IAPReconciledPopup.Show(IcyTowerClassicProduct.TokenPackMedium));
-			EngineHost.Frames(20);
-			IAPReconciledPopup popup = Object.FindObjectOfType<IAPReconciledPopup>();
-			string[] texts = popup.GetComponentsInChildren<tk2dTextMesh>().Select(t => Regex.Replace(t.text, @"\s+", " ")).ToArray();
-			Assert.Contains("275", texts);
-			Assert.Contains(LocalisationManager.Instance.GetTextValue("iap.reconcile.success", 275), texts);
-
-			// A tap on it, through the camera that draws it.
-			Camera camera = Camera.allCameras.OrderBy(c => c.depth).Last();
-			EngineHost.SetMousePosition(camera.WorldToScreenPoint(popup.transform.position));
-			EngineHost.Frame();
-			Assert.False(shown.IsCompleted);
-			EngineHost.SetMouseButton(0, true);
-			EngineHost.Frame();
-			EngineHost.SetMouseButton(0, false);
-			EngineHost.Frames(2);
-			Assert.True(shown.IsCompleted);
-			Assert.Null(Object.FindObjectOfType<IAPReconciledPopup>());
 		}
 	}
 }

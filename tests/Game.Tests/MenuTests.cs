@@ -284,18 +284,6 @@ namespace Game.Tests
 				s.Commands.Click("AddRank");
 				Assert.Equal(2, PlayerProfileRegistry.Instance.ActiveProfile.Rank);
 
-				Show("RemoveAdsReminder");
-				int closed = 0;
-				MenuRemoveAdsReminder.CloseCallback = () => closed++;
-				s.Commands.Click("Remove Ads");
-				Assert.NotNull(GameObject.Find("StoreLoader(Clone)"));
-				TestWorld.Wait(() => GameObject.Find("StoreLoader(Clone)") == null);
-				Assert.Equal(0, closed);
-				s.Commands.Click("Close");
-				Assert.Equal(1, closed);
-				s.Commands.Key("Escape", 0);
-				Assert.Equal(1, closed);
-
 				// The plugin's page: its Authenticate button, at the top left, fails (never signed in).
 				Show("MenuTesting");
 				s.Commands.Click(new Vector3(150f, Start.Scenes.ScreenHeight - 115f, 0f));

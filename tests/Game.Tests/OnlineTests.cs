@@ -71,7 +71,7 @@ namespace Game.Tests
 			Restart(nameof(NextStartReconcilesThePurchase));
 		}
 
-		public void NextStartReconcilesThePurchase()
+		void NextStartReconcilesThePurchase()
 		{
 			int tokens = int.Parse(Environment.GetEnvironmentVariable("ONLINE_TESTS_TOKENS"));
 			using (Start.Session session = new Start.Session(Environment.CurrentDirectory, null, TextWriter.Null))

@@ -28,7 +28,7 @@ namespace Game.Tests
 			object copy = Activator.CreateInstance(tests.GetType(test.GetType().FullName));
 			try
 			{
-				copy.GetType().GetMethod(method).Invoke(copy, null);
+				copy.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(copy, null);
 			}
 			catch (TargetInvocationException e)
 			{

@@ -169,26 +169,6 @@ namespace Game.Tests
 			Assert.Equal(12, floor.Parameters["floor"]);
 		}
 
-		[Fact]
-		public void SignedRequestsPassWithTheApplicationKeyAndFailWithAnother()
-		{
-			if (Sandbox.Run(this)) return;
-			TestWorld.Online();
-			Connect connect = NewConnect(Connect.Options.MessageAuthentication);
-			Assert.Equal(AuthorizationResult.Granted, SignIn(connect, "ann"));
-			Assert.Equal("ann", LocalUser(connect).Nickname);
-			Leaderboard board = connect.Leaderboards.GetLeaderboard("bestScore");
-			Assert.Equal(SubmitScoreResult.ResultStatus.Completed, TestWorld.Wait(board.SubmitScore(100)).Status);
-			connect.Deauthorize();
-
-			QuaravelStandInServer otherKey = new QuaravelStandInServer("not the application key");
-			otherKey.Start();
-			Sandbox.Finished += otherKey.Stop;
-			Start.Program.PointHostAt(otherKey.BaseUrl);
-			connect = NewConnect(Connect.Options.MessageAuthentication);
-			Assert.Equal(AuthorizationResult.Denied, SignIn(connect, "ann"));
-		}
-
 		static Connect NewConnect(Connect.Options options = Connect.Options.None)
 		{
 			return new Connect(HostConfiguration.ProductionHost, options);

@@ -75,7 +75,6 @@ namespace EVDAFEN
 		public override void ShowMessageWithButton(string pTitle, string pMsg, string pBtn, MessageCallback pOnResponse)
 		{
 			_buttonLabel1		= pBtn;
-			_buttonLabel2		= null;
 			_messageCallback	= pOnResponse;
 
 			EtceteraAndroid.showAlert(pTitle, pMsg, pBtn);

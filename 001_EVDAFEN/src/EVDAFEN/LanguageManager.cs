@@ -422,7 +422,7 @@ namespace EVDAFEN
                     if(parts == null || parts.Length != 2)
                         continue;
 
-                    string key = parts[0].ToLower();
+                    string key = parts[0];
                     string val = parts[1];
 
                     if(val == "@array")
