@@ -2,8 +2,11 @@
 //   key NAME [FRAMES]   press a KeyCode for one frame, or hold it FRAMES frames (A+B: both)
 //   click NAME          press and release the mouse on the named active object's collider
 //   click X Y           press and release the mouse on a screen point
+//   drag X1 Y1 X2 Y2 [FRAMES]
+//                       press the mouse on the first screen point, move it to the second over FRAMES
+//                       frames (default 10) and release it there
 //   wait FRAMES         run frames
-//   screen              print the active objects, the active menu and the shown texts
+//   screen              print the active objects, the active menu, the shown texts and the GUI texts
 //   quit
 using System;
 using System.Collections.Generic;
@@ -18,6 +21,9 @@ namespace Start
 	{
 		// Frames run after each command so that its results show (0.6 s, past a menu transition).
 		public const int SettleFrames = 30;
+
+		// Frames a drag takes to move, unless given (0.2 s).
+		const int DragFrames = 10;
 
 		readonly TextWriter _output;
 
@@ -58,6 +64,10 @@ namespace Start
 							Click(string.Join(" ", parts, 1, parts.Length - 1));
 						}
 						break;
+					case "drag":
+						Drag(new Vector3(Float(parts[1]), Float(parts[2]), 0f), new Vector3(Float(parts[3]), Float(parts[4]), 0f),
+							parts.Length > 5 ? int.Parse(parts[5]) : DragFrames);
+						break;
 					case "wait":
 						EngineHost.Frames(int.Parse(parts[1]));
 						break;
@@ -81,6 +91,11 @@ namespace Start
 		static bool TryFloat(string s, out float f)
 		{
 			return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f);
+		}
+
+		static float Float(string s)
+		{
+			return float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
 		}
 
 		// NAME may join keys with '+' to press or hold them together (RightArrow+Space).
@@ -148,7 +163,23 @@ namespace Start
 			EngineHost.Frames(SettleFrames);
 		}
 
-		// The tree of active objects, the active menu and the text of every active text mesh.
+		// Button 0 goes down at from, the mouse moves to to in even steps, one a frame, and goes up there.
+		public void Drag(Vector3 from, Vector3 to, int frames)
+		{
+			EngineHost.SetMousePosition(from);
+			EngineHost.SetMouseButton(0, true);
+			EngineHost.Frame();
+			for (int i = 1; i <= frames; i++)
+			{
+				EngineHost.SetMousePosition(from + (to - from) * ((float)i / frames));
+				EngineHost.Frame();
+			}
+			EngineHost.SetMouseButton(0, false);
+			EngineHost.Frames(SettleFrames);
+		}
+
+		// The tree of active objects, the active menu, the text of every active text mesh and the
+		// GUI texts drawn in the last frame, each at its centre as a screen point.
 		public void Screen()
 		{
 			_output.WriteLine("scene: " + Application.loadedLevelName);
@@ -160,6 +191,11 @@ namespace Start
 			foreach (Transform root in roots)
 			{
 				WriteTexts(root);
+			}
+			_output.WriteLine("gui:");
+			foreach ((Vector3 at, string text) in GUI.texts)
+			{
+				_output.WriteLine("  " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(at.y) + ": \"" + text.Replace("\n", "\\n") + "\"");
 			}
 		}
 

@@ -143,6 +143,7 @@ namespace UnityEngine
 					}
 				}
 			}
+			GUI.texts.Clear();
 			Broadcast("OnGUI");
 			atEndOfFrame = true;
 			ResumeCoroutines();

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): plain, runs the project's code on a desktop; draws nothing.
-// Immediate-mode GUI: nothing is drawn; a button reports the injected mouse click inside its rect.
+// Immediate-mode GUI: nothing is drawn; a button reports the injected mouse click inside its rect, and the
+// texts of the frame's GUI pass are kept for the start to print.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -108,6 +110,17 @@ namespace UnityEngine
 
 		static int _usedFrame = -1;
 
+		// The texts drawn in this frame's GUI pass (labels, boxes, buttons), each at its rect's centre
+		// as a screen point, y up as the mouse has it. EngineHost clears them before OnGUI.
+		internal static readonly List<(Vector3 at, string text)> texts = new List<(Vector3, string)>();
+
+		internal static void Drawn(Rect rect, string text)
+		{
+			if (string.IsNullOrEmpty(text)) return;
+			Vector3 p = matrix.MultiplyPoint3x4(new Vector3(rect.center.x, rect.center.y, 0f));
+			texts.Add((new Vector3(p.x, Screen.height - p.y, 0f), text));
+		}
+
 		// For EngineHost.Reset: the frame count starts again, so a click already used must be forgotten.
 		internal static void Reset()
 		{
@@ -130,28 +143,34 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, string text)
 		{
+			Drawn(position, text);
 			return Clicked(position);
 		}
 
 		public static bool Button(Rect position, string text, GUIStyle style)
 		{
+			Drawn(position, text);
 			return Clicked(position);
 		}
 
 		public static void Label(Rect position, string text)
 		{
+			Drawn(position, text);
 		}
 
 		public static void Label(Rect position, string text, GUIStyle style)
 		{
+			Drawn(position, text);
 		}
 
 		public static void Label(Rect position, GUIContent content, GUIStyle style)
 		{
+			Drawn(position, content.text);
 		}
 
 		public static void Box(Rect position, string text)
 		{
+			Drawn(position, text);
 		}
 
 		public static void DrawTexture(Rect position, Texture image)
@@ -188,7 +207,9 @@ namespace UnityEngine
 
 		public static bool Button(string text)
 		{
-			return GUI.Clicked(Next(ButtonStyle, new GUIContent(text)));
+			Rect r = Next(ButtonStyle, new GUIContent(text));
+			GUI.Drawn(r, text);
+			return GUI.Clicked(r);
 		}
 	}
 

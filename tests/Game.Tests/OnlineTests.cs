@@ -306,15 +306,7 @@ namespace Game.Tests
 
 				// Authorize is the last row: dragged up into view, it signs in with the credentials file,
 				// and once more signs out.
-				EngineHost.SetMousePosition(new Vector3(600f, 150f, 0f));
-				EngineHost.SetMouseButton(0, true);
-				for (int y = 150; y <= 450; y += 30)
-				{
-					EngineHost.SetMousePosition(new Vector3(600f, y, 0f));
-					EngineHost.Frame();
-				}
-				EngineHost.SetMouseButton(0, false);
-				EngineHost.Frames(100);
+				c.Execute("drag 600 150 600 450");
 				float authorize = 850f - (1000f - (Screen.height / DebugScale - 200f));
 				ClickDebugRow(c, authorize);
 				Assert.True(QuaravelManager.Instance.IsAuthorized);
