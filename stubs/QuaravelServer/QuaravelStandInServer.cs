@@ -387,11 +387,6 @@ namespace StandIn.Server
 					answer = new JsonObject { ["online"] = true };
 					return 200;
 				}
-				if (get && s.Length == 4)
-				{
-					answer = new JsonArray();
-					return 200;
-				}
 				if (!post || s.Length != 6 || s[4] != "verifyreceipt" && s[4] != "processreceipt" || s[3] != "android" && s[3] != "ios")
 				{
 					return Error(404, "unknown payment endpoint", out answer);
