@@ -79,8 +79,9 @@ namespace Start
 	}
 
 	// One run of the game: the engine reset onto the data folder, the server (the stand-in on
-	// loopback unless a URL is given), the scenes and assets registered. Disposing quits the game
-	// (OnApplicationQuit, PlayerPrefs saved) and stops the stand-in.
+	// loopback unless a URL is given, its state kept in the data folder and its URL printed), the
+	// scenes and assets registered. Disposing quits the game (OnApplicationQuit, PlayerPrefs saved)
+	// and stops the stand-in.
 	public sealed class Session : IDisposable
 	{
 		public QuaravelStandInServer Server { get; private set; }
@@ -91,9 +92,10 @@ namespace Start
 			EngineHost.Reset(dataDir);
 			if (serverUrl == null)
 			{
-				Server = new QuaravelStandInServer();
+				Server = new QuaravelStandInServer(stateFile: Path.Combine(dataDir, "QuaravelServer.json"));
 				Server.Start();
 				serverUrl = Server.BaseUrl;
+				output.WriteLine("server: " + serverUrl);
 			}
 			Program.PointHostAt(serverUrl);
 			Scenes.Register();

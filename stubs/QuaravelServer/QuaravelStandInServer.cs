@@ -1,5 +1,6 @@
-// Stand-in for the online game server that the Quaravel SDK calls: plain HTTP on 127.0.0.1 only, state in memory,
-// every answer computed from what was stored (users, tokens, achievements, scores) or checked (MACs, purchase signatures).
+// Stand-in for the online game server that the Quaravel SDK calls: plain HTTP on 127.0.0.1 only, state in memory and,
+// when given a file, kept there as JSON (loaded at construction, written after each change), every answer computed
+// from what was stored (users, tokens, achievements, scores) or checked (MACs, purchase signatures).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 using System.Threading;
 using Quaravel;
 
@@ -33,7 +35,9 @@ namespace StandIn.Server
 
 		private class Token
 		{
+			[JsonIgnore]
 			public User User;
+			public string Login;
 			public string Access;
 			public string Refresh;
 			public DateTime Expires;
@@ -41,14 +45,28 @@ namespace StandIn.Server
 
 		private class Score
 		{
+			[JsonIgnore]
 			public User User;
+			public string Login;
 			public long Primary;
 			public long Secondary;
 			public DateTime Time;
 		}
 
+		// What the state file holds; tokens and scores name their user by login.
+		private class State
+		{
+			public long LastUserId;
+			public List<User> Users;
+			public List<Token> Tokens;
+			public Dictionary<string, List<Score>> Boards;
+		}
+
+		private static readonly JsonSerializerOptions FileOptions = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+
 		private readonly object _lock = new object();
 		private readonly string _secret;
+		private readonly string _stateFile;
 		private readonly int _tokenLifetimeSeconds;
 		private readonly Dictionary<string, User> _users = new Dictionary<string, User>();
 		private readonly Dictionary<string, Token> _accessTokens = new Dictionary<string, Token>();
@@ -60,8 +78,30 @@ namespace StandIn.Server
 		private HttpListener _listener;
 
 		/// <param name="applicationKey">MAC secret; null reads ApplicationKey from Resources/SoldeNoSettings.</param>
-		public QuaravelStandInServer(string applicationKey = null, int tokenLifetimeSeconds = 30 * 24 * 3600)
+		/// <param name="stateFile">Where the state is kept across runs; null keeps it in memory only.</param>
+		public QuaravelStandInServer(string applicationKey = null, int tokenLifetimeSeconds = 30 * 24 * 3600, string stateFile = null)
 		{
+			_stateFile = stateFile;
+			if (stateFile != null && File.Exists(stateFile))
+			{
+				State state = JsonSerializer.Deserialize<State>(File.ReadAllText(stateFile), FileOptions);
+				_lastUserId = state.LastUserId;
+				foreach (User user in state.Users)
+				{
+					_users.Add(user.Login, user);
+				}
+				foreach (Token token in state.Tokens)
+				{
+					token.User = _users[token.Login];
+					_accessTokens.Add(token.Access, token);
+					_refreshTokens.Add(token.Refresh, token);
+				}
+				foreach (var board in state.Boards)
+				{
+					board.Value.ForEach(x => x.User = _users[x.Login]);
+					_boards.Add(board.Key, board.Value);
+				}
+			}
 			JsonNode settings = LoadResource("SoldeNoSettings");
 			_secret = applicationKey ?? Text(settings?["ApplicationKey"]);
 			_tokenLifetimeSeconds = tokenLifetimeSeconds;
@@ -184,6 +224,10 @@ namespace StandIn.Server
 					else
 					{
 						status = Route(request.HttpMethod, segments, query, body, token, out answer);
+						if (_stateFile != null && status == 200 && (request.HttpMethod == "POST" || path == "auth/token"))
+						{
+							Save();
+						}
 					}
 					if (answer != null)
 					{
@@ -477,11 +521,17 @@ namespace StandIn.Server
 			{
 				return Error(400, "unsupported_grant_type", out answer);
 			}
-			var token = new Token { User = user, Access = NewSecret(20), Refresh = NewSecret(20), Expires = DateTime.UtcNow.AddSeconds(_tokenLifetimeSeconds) };
+			var token = new Token { User = user, Login = user.Login, Access = NewSecret(20), Refresh = NewSecret(20), Expires = DateTime.UtcNow.AddSeconds(_tokenLifetimeSeconds) };
 			_accessTokens.Add(token.Access, token);
 			_refreshTokens.Add(token.Refresh, token);
 			answer = new JsonObject { ["access_token"] = token.Access, ["refresh_token"] = token.Refresh, ["token_type"] = "bearer", ["expires_in"] = _tokenLifetimeSeconds };
 			return 200;
+		}
+
+		private void Save()
+		{
+			var state = new State { LastUserId = _lastUserId, Users = _users.Values.ToList(), Tokens = _accessTokens.Values.ToList(), Boards = _boards };
+			File.WriteAllText(_stateFile, JsonSerializer.Serialize(state, FileOptions));
 		}
 
 		private int Caller(string token, out User user, out JsonNode answer)
@@ -539,7 +589,7 @@ namespace StandIn.Server
 			{
 				_boards[board] = scores = new List<Score>();
 			}
-			scores.Add(new Score { User = user, Primary = primary.Value, Secondary = Number(score["secondary"]) ?? 0, Time = DateTime.UtcNow });
+			scores.Add(new Score { User = user, Login = user.Login, Primary = primary.Value, Secondary = Number(score["secondary"]) ?? 0, Time = DateTime.UtcNow });
 			// Drop what no view can show any more: older than a week and not the player's all-time best.
 			DateTime weekAgo = DateTime.UtcNow.AddDays(-7);
 			Score top = Ranked(board, "global").First(x => x.Key.User == user).Key;

@@ -135,6 +135,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AReturningPlayerIsStillSignedInAndFindsTheServersScores()
+		{
+			if (Sandbox.Run(this)) return;
+			using (Start.Session session = StartMenu("ann", "secret"))
+			{
+				session.Commands.Click("Quaravel");
+				session.Commands.Click("OK");
+				TestWorld.Wait(QuaravelManager.Instance.SubmitScore(HighscoreCategory.SCORE, 130));
+			}
+			Restart(nameof(NextStartIsStillSignedIn));
+		}
+
+		// The next start on the same data folder: its own stand-in, with the state that the first left there.
+		public void NextStartIsStillSignedIn()
+		{
+			using (Start.Session session = new Start.Session(Environment.CurrentDirectory, null, TextWriter.Null))
+			{
+				session.Commands.Load("Menu");
+				session.Commands.Click("Profile");
+				Assert.Equal("ann", Text("Profile/Content/Quaravel/Name"));
+				LeaderboardEntry best = TestWorld.Wait(QuaravelManager.Instance.GetScores(HighscoreCategory.SCORE, LeaderboardViewType.Alltime)).Single();
+				Assert.Equal(130, best.Score);
+			}
+		}
+
+		[Fact]
 		public void AWrongPasswordIsDeniedAndTheShopStillOffersToConnect()
 		{
 			if (Sandbox.Run(this)) return;
