@@ -20,6 +20,7 @@ namespace StandIn.Server
 	public class QuaravelStandInServer : IDisposable
 	{
 		private const string MacHeader = "X-Quaravel-Mac";
+		private const int TokenLifetimeSeconds = 30 * 24 * 3600;
 		private static readonly string[] Views = { "global", "dailyGlobal", "weeklyGlobal", "contacts", "weeklyContacts", "dailyContacts" };
 
 		private class User
@@ -67,7 +68,6 @@ namespace StandIn.Server
 		private readonly object _lock = new object();
 		private readonly string _secret;
 		private readonly string _stateFile;
-		private readonly int _tokenLifetimeSeconds;
 		private readonly Dictionary<string, User> _users = new Dictionary<string, User>();
 		private readonly Dictionary<string, Token> _accessTokens = new Dictionary<string, Token>();
 		private readonly Dictionary<string, Token> _refreshTokens = new Dictionary<string, Token>();
@@ -77,9 +77,8 @@ namespace StandIn.Server
 		private long _lastUserId = 1000;
 		private HttpListener _listener;
 
-		/// <param name="applicationKey">MAC secret; null reads ApplicationKey from Resources/SoldeNoSettings.</param>
 		/// <param name="stateFile">Where the state is kept across runs; null keeps it in memory only.</param>
-		public QuaravelStandInServer(string applicationKey = null, int tokenLifetimeSeconds = 30 * 24 * 3600, string stateFile = null)
+		public QuaravelStandInServer(string stateFile = null)
 		{
 			_stateFile = stateFile;
 			if (stateFile != null && File.Exists(stateFile))
@@ -103,8 +102,7 @@ namespace StandIn.Server
 				}
 			}
 			JsonNode settings = LoadResource("SoldeNoSettings");
-			_secret = applicationKey ?? Text(settings?["ApplicationKey"]);
-			_tokenLifetimeSeconds = tokenLifetimeSeconds;
+			_secret = Text(settings?["ApplicationKey"]);
 			JsonObject boards = LoadResource("QuaravelLeaderboardSettings") as JsonObject;
 			if (boards != null)
 			{
@@ -521,10 +519,10 @@ namespace StandIn.Server
 			{
 				return Error(400, "unsupported_grant_type", out answer);
 			}
-			var token = new Token { User = user, Login = user.Login, Access = NewSecret(20), Refresh = NewSecret(20), Expires = DateTime.UtcNow.AddSeconds(_tokenLifetimeSeconds) };
+			var token = new Token { User = user, Login = user.Login, Access = NewSecret(20), Refresh = NewSecret(20), Expires = DateTime.UtcNow.AddSeconds(TokenLifetimeSeconds) };
 			_accessTokens.Add(token.Access, token);
 			_refreshTokens.Add(token.Refresh, token);
-			answer = new JsonObject { ["access_token"] = token.Access, ["refresh_token"] = token.Refresh, ["token_type"] = "bearer", ["expires_in"] = _tokenLifetimeSeconds };
+			answer = new JsonObject { ["access_token"] = token.Access, ["refresh_token"] = token.Refresh, ["token_type"] = "bearer", ["expires_in"] = TokenLifetimeSeconds };
 			return 200;
 		}
 

@@ -148,7 +148,7 @@ namespace Game.Tests
 		}
 
 		// The next start on the same data folder: its own stand-in, with the state that the first left there.
-		public void NextStartIsStillSignedIn()
+		void NextStartIsStillSignedIn()
 		{
 			using (Start.Session session = new Start.Session(Environment.CurrentDirectory, null, TextWriter.Null))
 			{
