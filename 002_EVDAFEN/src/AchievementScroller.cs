@@ -32,7 +32,7 @@ public class AchievementScroller : MonoBehaviour
             Destroy(gameObject);
         }
 
-        transform.position = MainCamera.transform.position + new Vector3(0, Converter.PixelToWorld(_position), transform.position.z);
+        transform.position = new Vector3(MainCamera.transform.position.x, MainCamera.transform.position.y + Converter.PixelToWorld(_position), transform.position.z);
     }
 
     static AchievementScroller GetPopup()
