@@ -326,8 +326,11 @@ namespace EVDAFEN
 
         public void SubmitScore(int pScore)
         {
-            Debug.Log("Adding fake scores again");
-            AddFakeScores();
+            if ( !FacebookManager.Instance.HasBasicInformation )
+            {
+                Debug.Log("Adding fake scores again");
+                AddFakeScores();
+            }
             
             if ( !FacebookManager.Instance.HasPermission("publish_actions") )
             {
