@@ -89,9 +89,8 @@ namespace EVDAFEN
         {
             if (_mode == SerializationMode.SerializeToJSON)
             {
-                // Stored as a float, which has 24 bits of mantissa; current Unix seconds need
-                // about 31 bits, so the stored value is rounded to a multiple of 128 seconds.
-                _target[pKey] = (float) pValue.ToUnixTime();
+                // Stored as whole Unix seconds, matching the integer read below.
+                _target[pKey] = (int) pValue.ToUnixTime();
             }
             else
             {
