@@ -108,7 +108,7 @@ namespace EVDAFEN
             // A zero or negative width turns fitting off and resets the scale.
             if (pMaximumWidth > 0)
             {
-                float stringLength = GetStringLength(pTargetMesh);
+                float stringLength = GetStringLength(pTargetMesh.font, pTargetMesh.Spacing, pTargetMesh.text);
                 if (stringLength > pMaximumWidth)
                 {
                     // Example at scale one: width 200 with a maximum of 150 gives a scale of 0.75.
