@@ -21,9 +21,10 @@ public class FriendScoreIndicator : MonoBehaviour
             Portrait.material.mainTexture = DefaultPortrait;
             // Until the avatar arrives the default portrait stays; a null or textureless avatar
             // leaves it in place.
+            LeaderboardEntry requested = _entry;
             EVDAFEN.QuaravelManager.Instance.Connection.Users.GetUser(_entry.User.UserId).GetAvatar().Wait((pAvatar) =>
             {
-                if (pAvatar != null && pAvatar.HasTexture)
+                if (_entry == requested && pAvatar != null && pAvatar.HasTexture)
                 {
                     Portrait.material.mainTexture = pAvatar.Texture;
                 }
