@@ -276,9 +276,9 @@ public class GameController : MonoBehaviour
 		stats.HighestFloorWithoutCombos = Mathf.Max( stats.HighestFloorWithoutCombos, _player.HighestFloorWithoutCombo );
 		if( _player.ComboCount > 0 )
 		{
-			// SessionsCompleted was already incremented, so the old average is weighted by the new
-			// count, not the previous one.
-			stats.AverageComboLength = (stats.AverageComboLength * stats.SessionsCompleted + (float)_player.AccumulatedComboLength/(float)_player.ComboCount) / stats.SessionsCompleted;
+			// SessionsCompleted was already incremented, so the old average is weighted by the
+			// previous count, one less than the new one.
+			stats.AverageComboLength = (stats.AverageComboLength * (stats.SessionsCompleted - 1) + (float)_player.AccumulatedComboLength/(float)_player.ComboCount) / stats.SessionsCompleted;
 		}
 		EVDAFEN.PlayerProfileRegistry.Instance.SaveProfiles();
 	}
