@@ -57,6 +57,7 @@ public class MenuInstructions : MonoBehaviour
 	void Start()
 	{
         Reset();
+        GoToPage(0, true);
         this.RegisterCultureChangedEvent(LanguageChanged);
 	}
 
