@@ -150,11 +150,11 @@ public class MenuManager : MonoBehaviour {
 				
 				_isTweening = false;
 				
-				// A skipped transition always goes to Postgame here, whereas a completed one goes
-				// to Rescue.
+				// A skipped transition goes to a queued Rescue here, just as a completed one
+				// does.
 				if (_shouldBringUpRescueMenu) {
 					_shouldBringUpRescueMenu = false;
-					GotoMenu("Postgame");
+					GotoMenu("Rescue");
 				}
 			}
 		}
