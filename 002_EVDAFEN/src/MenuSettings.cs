@@ -6,10 +6,14 @@ using UnityEngine;
 public class MenuSettings : ScriptableObject {
     	
     /// <summary>
-    /// NameToLayer returns a layer index while LayerMask is a bit mask, so this default is read as
-    /// a mask.
+    /// Defaults to the bit mask of the "Menu" layer; the default is set in Reset because layer
+    /// lookups are not allowed in field initializers.
     /// </summary>
-    public LayerMask MenuLayers = LayerMask.NameToLayer("Menu");
+    public LayerMask MenuLayers;
+
+	void Reset() {
+		MenuLayers = LayerMask.GetMask("Menu");
+	}
 
 	public float WantedAspectRatio = 16f/9f;
 

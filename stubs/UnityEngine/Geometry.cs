@@ -223,6 +223,20 @@ namespace UnityEngine
 			return Array.IndexOf(Names, layerName);
 		}
 
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (string layerName in layerNames)
+			{
+				int layer = NameToLayer(layerName);
+				if (layer >= 0)
+				{
+					mask |= 1 << layer;
+				}
+			}
+			return mask;
+		}
+
 		public static implicit operator int(LayerMask mask) { return mask._mask; }
 		public static implicit operator LayerMask(int mask) { return new LayerMask { _mask = mask }; }
 	}
