@@ -323,6 +323,7 @@ public class MenuTestingBehaviour : MonoBehaviour
                     _scores = globalLeaderboard.scores;
                     if (_scores != null && _scores.Length > 0)
                     {
+                        _scoreUsers = null;
                         // Load users for scores
                         Social.Active.LoadUsers(GetUserIDs(_scores), users =>
                         {
