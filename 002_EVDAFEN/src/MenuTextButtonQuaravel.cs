@@ -28,8 +28,8 @@ public class MenuTextButtonQuaravel : MenuTextButton {
 
     public override void SetText(string txt, TextAnchor anchor) {
         base.SetText(txt, anchor);
-        // Scheduled even when a collider exists; AddCollider then returns early, as colliderAdded
-        // stays true.
+        // Scheduled even when a collider exists; clearing colliderAdded lets AddCollider rebuild it.
+        colliderAdded = false;
         Invoke("AddCollider", .1f);
     }
 
