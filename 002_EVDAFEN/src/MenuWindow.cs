@@ -455,6 +455,7 @@ public class MenuWindow : MonoBehaviour
 		RecalculateDragRectangle();
 		// Requests outside the content limits are clamped to the nearest reachable position.
 		Vector3 gotTo = GetClampedDragPosition(pPosition);
+		_dragPosition = gotTo;
 		
 		transform.localPosition = new Vector3(gotTo.x, gotTo.y, transform.position.z);
 	}
