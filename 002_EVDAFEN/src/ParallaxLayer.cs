@@ -30,7 +30,7 @@ public class ParallaxLayer : MonoBehaviour
 
 	public void Restart()
 	{
-		_lastSpawnHeight = Converter.WorldToPixel(_gameCamera.WorldBottomRight.y);
+		_lastSpawnHeight = Converter.WorldToPixel(transform.InverseTransformPoint(_gameCamera.WorldBottomRight).y);
 		foreach(tk2dSprite segment in _segments){
 			_pool.Recycle(segment);
 		}
@@ -89,7 +89,7 @@ public class ParallaxLayer : MonoBehaviour
 		// The index advances only when nothing is removed, so the next element is not skipped.
 		for ( int i = 0; i < _segments.Count; )
 		{
-			if( _segments[i].transform.position.y < _gameCamera.WorldBottomRight.y )
+			if( _segments[i].transform.position.y + Converter.PixelToWorld( _segmentHeight ) < _gameCamera.WorldBottomRight.y )
 			{
 				_pool.Recycle(_segments[i]);
 				_segments.RemoveAt(i);

@@ -241,7 +241,7 @@ namespace Game.Tests
 			TestWorld.Credentials("ann", "secret");
 			_session = new Start.Session(TestWorld.Data, null, TextWriter.Null);
 			Sandbox.Finished += Quit;
-			UnityEngine.Random.seed = 1;
+			UnityEngine.Random.seed = 7;
 			_session.Commands.Load("game");
 			_game = UnityEngine.Object.FindObjectOfType<GameController>();
 			Assert.Equal("Hud", Menu);
