@@ -20,8 +20,9 @@ public class QuaravelLoadingScreen : MonoBehaviour
 		set
 		{
 			// Turning loading on disables every active button and remembers them; turning it off
-			// re-enables only those buttons. The check uses the old state, so setting the same
-			// value twice repeats that step.
+			// re-enables only those buttons. Setting the same value again does nothing.
+			if (value == _loading)
+				return;
 			if (!_loading)
 			{
 				deactivatedButtons = new List<MenuButton> ();
