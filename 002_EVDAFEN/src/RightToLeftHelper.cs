@@ -151,9 +151,8 @@ public class RightToLeftHelper : MonoBehaviour
 			
 		if(_flipPosition)
 		{
-			// Mirrors around the parent origin from the current position; this stays correct only
-			// because the language-change path resets state before each reapply.
-			transform.localPosition = new Vector3(-transform.localPosition.x, transform.localPosition.y, transform.localPosition.z);	
+			// Mirrors around the parent origin from the original position, so reapplying gives the same result.
+			transform.localPosition = new Vector3(-_originalPosition.x, _originalPosition.y, _originalPosition.z);	
 		}
 		else
 		{
@@ -167,8 +166,9 @@ public class RightToLeftHelper : MonoBehaviour
 
 	void UpdateOffset()
 	{
-		// Additive: each FontRefreshed call adds the offset again to the current position.
-		transform.localPosition += _offset;
+		// Applies the offset to the original (or mirrored) position, so each FontRefreshed call gives the same result.
+		Vector3 basePosition = _flipPosition ? new Vector3(-_originalPosition.x, _originalPosition.y, _originalPosition.z) : _originalPosition;
+		transform.localPosition = basePosition + _offset;
 	}
 
 	void OnDrawGizmosSelected() 
