@@ -373,7 +373,7 @@ public class TextButtonList : MonoBehaviour
 
     void Update()
     {
-		if(_pointerSprite == null)
+		if(_pointerSprite == null || _sortedButtonList.Count == 0)
 			return;
 		
 		int old = _pointerMark;
