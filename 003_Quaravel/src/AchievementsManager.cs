@@ -434,9 +434,8 @@ public class AchievementsManager
 				for (int i = 0; i < pAchievementInfos.Count; i++)
 				{
 					// Every id from ParentID up to ID-1 counts as a parent. For example, parent 10
-					// and id 13 mark 10, 11 and 12. A parent of -1 starts the range at -1, which
-					// is skipped.
-					for (int j = pAchievementInfos[i].ParentID; j < pAchievementInfos[i].ID; j++)
+					// and id 13 mark 10, 11 and 12. A parent of -1 marks nothing.
+					for (int j = pAchievementInfos[i].ParentID; j != -1 && j < pAchievementInfos[i].ID; j++)
 					{
 						if (j != -1 && !parentAchievements.Contains(j))
 						{
