@@ -68,14 +68,19 @@ namespace Quaravel
                             }
 
                         }
-                        // Stops scanning once AndroidJavaClass is found. AndroidJavaObject is
-                        // recorded only if it came earlier in the scan order, so
-                        // _androidJavaObjectType may stay null.
-                        return;
+                        // Stops scanning once both AndroidJavaClass and AndroidJavaObject are found.
+                        if (_androidJavaObjectType != null)
+                        {
+                            return;
+                        }
                     }
                     else if (availabletype.Namespace == "UnityEngine" && availabletype.Name == "AndroidJavaObject")
                     {
                         _androidJavaObjectType = availabletype;
+                        if (_androidJavaClassType != null)
+                        {
+                            return;
+                        }
                     }
                 }
             }
