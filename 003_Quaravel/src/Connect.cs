@@ -222,6 +222,7 @@ namespace Quaravel
 				}
 
 				_analytics = value;
+				_appsFlyerTracking = new AppsFlyerTracking(_analytics as DeltaDNAAnalytics);
 				ClearMarketingAnalyticTrackers();
 				CreateMarketingAnalyticTrackers();
 				
