@@ -154,7 +154,7 @@ namespace Quaravel.DebugTools
 			{
 				// When hidden, shows the backend host in the bottom-left corner whenever it
 				// differs from the production host.
-				if(_connectObject.BackendApiHost.Host != HostConfiguration.ProductionHost.Host)
+				if(_connectObject != null && _connectObject.BackendApiHost.Host != HostConfiguration.ProductionHost.Host)
 				{
 					float width = 300 * Scale;
 					float height = 40 * Scale;
