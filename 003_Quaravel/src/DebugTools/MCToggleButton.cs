@@ -63,11 +63,13 @@ namespace Quaravel.DebugTools
 		}
 
 		/// <summary>
-		/// The flip and the event happen even when CanInteract is false; only the base click
-		/// callback checks CanInteract.
+		/// The flip and the event happen only when CanInteract is true; the base click
+		/// callback also checks CanInteract.
 		/// </summary>
 		protected override void OnClick ()
 		{
+			if(!CanInteract) { base.OnClick (); return; }
+
 			_toggleValue = !_toggleValue;
 
 			if(ValueChangedEvent != null)
