@@ -47,11 +47,16 @@ namespace Quaravel {
                 return _resultAsync;
             }
             // The callback name must match the message the handler turns into UpgradeResult.
-            soldeNoSimpleSignupWebUpgrade("OnUpgradeResult", _hostConfiguration.PathConfiguration.SimpleSignupUpgradePath,
+            bool started = soldeNoSimpleSignupWebUpgrade("OnUpgradeResult", _hostConfiguration.PathConfiguration.SimpleSignupUpgradePath,
                 _hostConfiguration.PathConfiguration.GenerateSimpleSignupUpgradeQueryParameters(pClientId, pAccessToken.TokenString, pUrlSuffix));
 
-            _resultAsync = new Async<SimpleSignupUpgradeResult>();
-            return _resultAsync;
+            Async<SimpleSignupUpgradeResult> resultAsync = new Async<SimpleSignupUpgradeResult>();
+            if (started) {
+                _resultAsync = resultAsync;
+            } else {
+                resultAsync.Complete(SimpleSignupUpgradeResult.Failed);
+            }
+            return resultAsync;
         }
 
         private void OnUpgradeResult(SimpleSignupUpgradeResult pResult) {
