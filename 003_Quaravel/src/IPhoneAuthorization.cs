@@ -234,7 +234,7 @@ namespace Quaravel
 		{
 			get
 			{
-				if (soldeNoIsInstalled())
+				if (IsClientInstalled)
 				{
 					// Wait for a maximum of 8 seconds if forced to open the Connect App (user should only take one step)
 					return 8;
