@@ -156,6 +156,7 @@ namespace Quaravel.JSON
             {
                 _type = Type.Number;
                 _value = Convert.ToDouble(_value);
+                _longValue = (long) (double) _value;
             }
             else if (pObject.GetType() == typeof (bool))
             {
