@@ -248,9 +248,15 @@ namespace Quaravel
 
                 foreach (var kvp in submittedScores)
                 {
-                    // Add throws if the same board got a new offline score during the request; the
-                    // restore does not merge with it.
-                    _offlineScores.Add(kvp.Key, kvp.Value);
+                    // If the same board got a new offline score during the request, the better of
+                    // the two is kept.
+                    SecureInt[] newer;
+                    if (_offlineScores.TryGetValue(kvp.Key, out newer) &&
+                        GetLeaderboard(kvp.Key).CompareEntries(kvp.Value[0].Value, kvp.Value[1].Value, newer[0].Value, newer[1].Value) >= 0)
+                    {
+                        continue;
+                    }
+                    _offlineScores[kvp.Key] = kvp.Value;
                 }
                 SaveLocalData();
 
