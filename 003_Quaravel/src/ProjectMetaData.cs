@@ -63,8 +63,7 @@ namespace Quaravel
 
 		/// <summary>
 		/// Returns an empty JValue when the settings asset is missing. When the JSON is invalid it
-		/// returns whatever Parse produced, which may be null, so the indexing in Initialize would
-		/// then fail.
+		/// also returns an empty JValue.
 		/// </summary>
 		private static JValue GetJsonConfig()
 		{
@@ -84,6 +83,7 @@ namespace Quaravel
 			{
 				Debug.LogError("\"/" + ApplicationConfigurationFilename + "\" is not valid JSON. " +
 				               "Please update and saveyour settings in \"Menu->Quaravel->Settings...\".");
+				return new JValue();
 			}
 
 			return jsonValue;
