@@ -21,6 +21,13 @@ namespace Game.Tests
 		{
 			if (Sandbox.Run(this)) return;
 			StartRound();
+			// The background's lowest segment starts at the view's bottom (within the camera's
+			// pixel of sway), leaving no gap below it.
+			float lowest = GameObject.Find("Background").GetComponentsInChildren<tk2dSprite>().Min(s => s.transform.position.y);
+			Assert.True(lowest < _game.Camera.WorldBottomRight.y + Converter.PixelToWorld(1f));
+			PlayerStats stats = PlayerProfileRegistry.Instance.ActiveProfile.Stats;
+			stats.SessionsCompleted = 1;
+			stats.AverageComboLength = 2f;
 			Climber bot = new Climber(_game, true);
 			bool sign = false, meter = false, hurry = false;
 			int combos = 0, length = 0, squares = 0;
@@ -52,7 +59,11 @@ namespace Game.Tests
 			Assert.InRange(_game.Player.LongestCombo.Value, 7, 100);
 			Assert.Equal(10 * _game.Player.LastFloor.Value + squares, _game.Player.Score);
 			Assert.Equal(_game.Player.Score.ToString(), _game.ScoreDisplay.text);
-			Assert.InRange(PlayerProfileRegistry.Instance.ActiveProfile.Stats.GetSpeedupRecord(1), 5, 1000);
+			Assert.InRange(stats.GetSpeedupRecord(1), 5, 1000);
+
+			// The round's mean combo length is averaged with the one earlier round's.
+			TestWorld.Wait(() => Menu == "Postgame", 5 * 50);
+			Assert.Equal((2f + (float)length / combos) / 2f, stats.AverageComboLength, 4);
 		}
 
 		[Fact]
