@@ -63,12 +63,11 @@ namespace Quaravel.DebugTools
 		}
 
 		/// <summary>
-		/// The flip and the event happen only when CanInteract is true; the base click
-		/// callback also checks CanInteract.
+		/// The flip, the event and the base click callback happen only when CanInteract is true.
 		/// </summary>
 		protected override void OnClick ()
 		{
-			if(!CanInteract) { base.OnClick (); return; }
+			if(!CanInteract) { return; }
 
 			_toggleValue = !_toggleValue;
 
