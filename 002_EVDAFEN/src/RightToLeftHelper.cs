@@ -58,8 +58,8 @@ public class RightToLeftHelper : MonoBehaviour
 	DynamicFont dynFont;
 	void RegisterToRefresh()
 	{
-		// Guards against adding UpdateOffset to FontRefreshed more than once, which would apply
-		// the offset repeatedly per refresh.
+		// Guards against adding UpdateRightToLeft to FontRefreshed more than once, which would
+		// reapply it repeatedly per refresh.
 		if(_isRegisteredToRefresh)
 			return;
 
@@ -68,7 +68,7 @@ public class RightToLeftHelper : MonoBehaviour
 		// UpdateRightToLeft.
 		if(dynFont != null)
 		{						
-			dynFont.FontRefreshed += UpdateOffset;
+			dynFont.FontRefreshed += UpdateRightToLeft;
 			_isRegisteredToRefresh = true;			
 		}
 	}
@@ -80,7 +80,7 @@ public class RightToLeftHelper : MonoBehaviour
 
 		if(dynFont != null)
 		{			
-			dynFont.FontRefreshed -= UpdateOffset;
+			dynFont.FontRefreshed -= UpdateRightToLeft;
 			_isRegisteredToRefresh = false;			
 		}
 	}
@@ -166,9 +166,9 @@ public class RightToLeftHelper : MonoBehaviour
 
 	void UpdateOffset()
 	{
-		// Applies the offset to the original (or mirrored) position, so each FontRefreshed call gives the same result.
-		Vector3 basePosition = _flipPosition ? new Vector3(-_originalPosition.x, _originalPosition.y, _originalPosition.z) : _originalPosition;
-		transform.localPosition = basePosition + _offset;
+		// Adds the offset once to the position that UpdateRightToLeft has just placed; a font
+		// refresh runs UpdateRightToLeft again, so the result stays the same.
+		transform.localPosition += _offset;
 	}
 
 	void OnDrawGizmosSelected() 
