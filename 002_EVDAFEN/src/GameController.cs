@@ -149,12 +149,12 @@ public class GameController : MonoBehaviour
 		// The emitter follows 240 px below the camera position.
 		MyParticleEmitter.transform.position = Converter.PixelToWorld( _camera.PixelPosition + Vector3.up * -240);
 		
-		// Bursts fire at floor 50 and then every 501 floors; the count grows with the floor, e.g.
+		// Bursts fire at every 50th floor; the count grows with the floor, e.g.
 		// 16 * 50 / 50 = 16 particles at floor 50.
 		if( _player.LastFloor >= _nextFullFloor )
 		{
 			MyParticleEmitter.Emit( 16 * _nextFullFloor / 50);
-			_nextFullFloor += 501;
+			_nextFullFloor += 50;
 		}
 
 		ScoreDisplay.text = _player.Score.ToString();
