@@ -89,9 +89,11 @@ public class MenuRescue : MonoBehaviour
 		//if the text can't fit reduce scale
 		if (TokenCost.Text.Length > 7)
 		{
-			// The scale is never restored, so once a long cost shrinks the text it stays at 0.7
-			// for later, shorter costs too.
 			TokenCost.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+		}
+		else
+		{
+			TokenCost.transform.localScale = Vector3.one;
 		}
 	}
 
@@ -163,6 +165,7 @@ public class MenuRescue : MonoBehaviour
 	
 	void DeclineRescue()
 	{
+		_timerRunning = false;
 		Game.OnGameOver();
 		Game.Unpause();
 		LogMetrics("ContinueSkipped");
