@@ -35,7 +35,7 @@ public class ComboRewardController : MonoBehaviour
 	        _currentScale += 0.05f;
 	    }
 
-        if (_lifetime < 10)
+        if (_lifetime <= 10)
         {
             _currentScale -= 0.1f;
         }
