@@ -24,6 +24,7 @@ public class TouchHighlight : MonoBehaviour
 				_isHighlighted = value;
 				if( _isHighlighted)
 				{
+					_fader.Stop();
 					SetAlpha(1);
 				} 
 				else 
