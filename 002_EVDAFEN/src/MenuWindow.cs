@@ -107,7 +107,7 @@ public class MenuWindow : MonoBehaviour
 		_oldSize = Size;
 		_oldOffset = Offset;
 		
-		_dragPosition = Vector3.zero;
+		_dragPosition = transform.localPosition;
         _dragOffset = Vector3.zero;
 		
 		UpdateSize(true);
@@ -258,9 +258,7 @@ public class MenuWindow : MonoBehaviour
 				_dragPosition.y = transform.localPosition.y;
 			}
 			
-			// Only y is applied; the x value in the drag position is computed but not written to
-			// the transform.
-			transform.localPosition = new Vector3(transform.localPosition.x, _dragPosition.y, transform.position.z);
+			transform.localPosition = new Vector3(_dragPosition.x, _dragPosition.y, transform.position.z);
 		}
 	}
 	
