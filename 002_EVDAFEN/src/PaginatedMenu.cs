@@ -80,9 +80,10 @@ public class PaginatedMenu : MonoBehaviour
 	
 	public void RemovePage(Transform pPage)
 	{
-		// Leaves the layout and current index untouched, so the index can point past the end;
-		// CurrentPage then returns null.
 		_pages.Remove(pPage);
+		// The index stays on an existing page and the pages left snap into place.
+		_currentPageIndex = Mathf.Max(0, Mathf.Min(_currentPageIndex, _pages.Count - 1));
+		LayoutPages(true);
 	}
 	
 	void LayoutPages(bool pInstantly)
