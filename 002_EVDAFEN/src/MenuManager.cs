@@ -361,8 +361,7 @@ public class MenuManager : MonoBehaviour {
 		
 		if (_currentMenu != null) {
 			_currentMenu.TweenOut();
-			// Waits TweenInTime, not TweenOutTime, although the menu is tweening out.
-			float targetTime = Time.realtimeSinceStartup + MenuSettings.TweenInTime;
+			float targetTime = Time.realtimeSinceStartup + MenuSettings.TweenOutTime;
 			while (Time.realtimeSinceStartup < targetTime) {
 				yield return null;
 			}
