@@ -352,7 +352,7 @@ public class Sun : MonoBehaviour
 				{
 					// Uses the clipped distance, so a ray cut short by the bounds ends on a partly
 					// faded color.
-					_colors[count+1] = Color.Lerp(RayStartColor, RayEndColor, (realD)/(TotalSize-CenterSize));
+					_colors[count+1] = Color.Lerp(RayStartColor, RayEndColor, (realD-CenterSize)/(TotalSize-CenterSize));
 				}
 
 				count+=2;
