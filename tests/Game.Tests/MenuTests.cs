@@ -200,6 +200,19 @@ namespace Game.Tests
 				Assert.Equal(new[] { "bob", "1500" }, Scores("Weekly Scores"));
 				s.Commands.Click("Combo");
 				Assert.Equal(new[] { "bob", "9", "ann", "6" }, Scores("All Time Scores"));
+
+				// Signed out (as the debug menu does), the local page comes after the server's four;
+				// signed in again from there, it goes, and the last page left is centred.
+				s.Commands.Key("Escape", 0);
+				QuaravelManager.Instance.Disconnect();
+				s.Commands.Click("Highscore");
+				for (int i = 0; i < 4; i++) s.Commands.Key("RightArrow", 0);
+				Assert.Equal(Vector3.zero, GameObject.Find("Local Scores").transform.localPosition);
+				s.Commands.Key("Escape", 0);
+				s.Commands.Click("Quaravel");
+				s.Commands.Click("OK");
+				s.Commands.Click("Highscore");
+				Assert.Equal(Vector3.zero, GameObject.Find("All Time Scores").transform.localPosition);
 			}
 		}
 

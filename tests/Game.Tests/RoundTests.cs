@@ -31,9 +31,18 @@ namespace Game.Tests
 			Climber bot = new Climber(_game, true);
 			bool sign = false, meter = false, hurry = false;
 			int combos = 0, length = 0, squares = 0;
+			ComboRewardController badge = null;
+			float shown = 0f;
 			while (Menu == "Hud" && Time.frameCount < 8000)
 			{
 				bot.Step();
+				// The badge shrinks by a tenth a step over its last 10 steps to 0; drawn a step
+				// behind, it is last seen at 0.2.
+				if (badge != null)
+				{
+					Assert.True(badge.gameObject.activeSelf || shown == 0f || Mathf.Abs(shown - 0.2f) < 0.001f);
+					shown = badge.gameObject.activeSelf ? badge.Sprite.transform.localScale.x : 0f;
+				}
 				Platform ten = bot.Platform(10);
 				sign |= ten != null && ten.GetComponentInChildren<tk2dTextMesh>().text == "10" && ten.GetComponentInChildren<tk2dTextMesh>().GetComponent<Renderer>().enabled;
 				// The meter shows the combo's floors while its bar runs down.
@@ -48,7 +57,7 @@ namespace Game.Tests
 					length += floors;
 					squares += floors * floors;
 					// The badge below the camera shows the combo's tier: one for each threshold passed.
-					ComboRewardController badge = _game.Camera.GetComponentInChildren<ComboRewardController>();
+					badge = _game.Camera.GetComponentInChildren<ComboRewardController>();
 					Assert.Equal(new[] { 6, 14, 24, 34, 49, 69, 99, 136, 199, 249 }.Count(t => floors > t), badge.Sprite.spriteId);
 				}
 			}
@@ -105,7 +114,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RescueSpendsDoublingTokensToReviveOrOpensTheShopAndItsCountdownEndsTheRound()
+		public void RescueSpendsDoublingTokensToReviveOrOpensTheShopAndNoEndsTheRoundOnceEvenAsItsCountdownRunsOut()
 		{
 			if (Sandbox.Run(this)) return;
 			StartRound();
@@ -132,7 +141,12 @@ namespace Game.Tests
 			Assert.Equal(1, HardCurrencyManager.Instance.Amount);
 			_session.Commands.Click("Back");
 			Assert.Equal("Rescue", Menu);
-			TestWorld.Wait(() => Menu == "Postgame", 4 * 50);
+			// No with a sixth of a second left, while the menu tweens out as the countdown ends.
+			TestWorld.Wait(() => rescue.ClockText.text == "1", 4 * 50);
+			EngineHost.Frames(41);
+			_session.Commands.Click("No");
+			TestWorld.Wait(() => Menu == "Postgame", 50);
+			EngineHost.Frames(50);
 			Assert.Equal(1, PlayerProfileRegistry.Instance.ActiveProfile.Stats.SessionsCompleted);
 		}
 
