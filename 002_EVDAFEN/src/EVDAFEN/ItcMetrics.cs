@@ -182,7 +182,7 @@ namespace EVDAFEN
 
         /// <summary>
         /// Rounds down as well. Example: 999 gives 750, 2400 gives 2000, 4900 gives 4000, and 9000
-        /// gives 0, because above 5000 the bucket is 10000.
+        /// gives 5000.
         /// </summary>
         public static int ScoreSegment(int num)
         {
@@ -198,7 +198,7 @@ namespace EVDAFEN
             {
                 return Mathf.RoundToInt((float)(num / 1000)) * 1000;
             }
-            return Mathf.RoundToInt((float)(num / 10000)) * 10000;
+            return Mathf.RoundToInt((float)(num / 5000)) * 5000;
         }
 
         /// <summary>
