@@ -166,10 +166,15 @@ namespace Game.Tests
 			images.Start();
 			Sandbox.Finished += images.Close;
 			System.Threading.Tasks.Task.Run(() => Serve(images, png));
-			long yesterday = (long)(DateTime.UtcNow.AddDays(-1) - DateTimeExtensions.UnixEpoch).TotalSeconds;
+			// A device five hours behind UTC: in its local time, a promo that ended an hour ago is on.
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "Etc/GMT+5");
+			TimeZoneInfo.ClearCachedData();
+			Sandbox.Finished += () => { Environment.SetEnvironmentVariable("TZ", zone); TimeZoneInfo.ClearCachedData(); };
+			long anHourAgo = (long)(DateTime.UtcNow.AddHours(-1) - DateTimeExtensions.UnixEpoch).TotalSeconds;
 			qualeVex.Storage.persistent.Set("crosspromo", "[{\"id\":\"never\",\"text\":\"Never\",\"weight\":0},"
 				+ "{\"id\":\"tower\",\"text\":\"Tower Two\",\"linkUrl\":\"http://example.com/tower\",\"imageUrl\":\"" + url + "tower.png\",\"weight\":1},"
-				+ "{\"id\":\"old\",\"text\":\"Old\",\"endTime\":" + yesterday + ",\"weight\":5}]");
+				+ "{\"id\":\"old\",\"text\":\"Old\",\"endTime\":" + anHourAgo + ",\"weight\":5}]");
 
 			// The next start fetches the promo's image and caches it; the one after, offline, shows
 			// the weighted pick (zero weight and expired out) with the cached image.

@@ -201,12 +201,11 @@ namespace EVDAFEN
 		
 		void RemoveExpiredPromos()
 		{
-			DateTime now = DateTime.Now;
+			DateTime now = DateTime.UtcNow;
 			
 			int i = 0;
 			while ( i < _activePromos.Count )
 			{
-				// EndTime is compared with local time, not UTC.
 				if (_activePromos[i].EndTime < now )
 				{
 					_activePromos.RemoveAt(i);
