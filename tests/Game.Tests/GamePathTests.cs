@@ -174,13 +174,15 @@ namespace Game.Tests
 			long anHourAgo = (long)(DateTime.UtcNow.AddHours(-1) - DateTimeExtensions.UnixEpoch).TotalSeconds;
 			qualeVex.Storage.persistent.Set("crosspromo", "[{\"id\":\"never\",\"text\":\"Never\",\"weight\":0},"
 				+ "{\"id\":\"tower\",\"text\":\"Tower Two\",\"linkUrl\":\"http://example.com/tower\",\"imageUrl\":\"" + url + "tower.png\",\"weight\":1},"
-				+ "{\"id\":\"old\",\"text\":\"Old\",\"endTime\":" + anHourAgo + ",\"weight\":5}]");
+				+ "{\"id\":\"old\",\"text\":\"Old\",\"imageUrl\":\"" + url + "old.png\",\"endTime\":" + anHourAgo + ",\"weight\":5}]");
 
-			// The next start fetches the promo's image and caches it; the one after, offline, shows
-			// the weighted pick (zero weight and expired out) with the cached image.
+			// The next start fetches the promos' images and caches them and the promos still on; the
+			// one after, offline, shows the weighted pick (zero weight and expired out) with the
+			// cached image.
 			NextStart<CrossPromotionManager>();
 			ShowMenu(session);
 			Assert.True(File.Exists(Path.Combine(TestWorld.Data, "crosspromo-tower.png")));
+			Assert.DoesNotContain("Old", qualeVex.Storage.persistent.GetString("crosspromo"));
 			images.Close();
 			NextStart<CrossPromotionManager>();
 			UnityEngine.Random.seed = 1;

@@ -94,7 +94,7 @@ namespace EVDAFEN
 			}
 			
 			// Replaces the whole list. Promos still waiting on an image download are added by
-			// their callbacks after the expiry filter below has run, and cached then.
+			// their callbacks, which run the expiry filter again before caching.
 			_activePromos.Clear();
 			
 			foreach( JValue promoJson in pJson )
@@ -142,6 +142,7 @@ namespace EVDAFEN
 						pPromo.Image = pWWW.texture;
 						SaveCachedImage(pPromo);
 						AddPromo(pPromo);
+						RemoveExpiredPromos();
 						SavePromosToCache();
 						return;
 					}
