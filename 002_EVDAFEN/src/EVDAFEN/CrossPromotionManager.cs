@@ -94,7 +94,7 @@ namespace EVDAFEN
 			}
 			
 			// Replaces the whole list. Promos still waiting on an image download are added by
-			// their callbacks after the expiry filter below has run, and cached then.
+			// their callbacks, which run the expiry filter again before caching.
 			_activePromos.Clear();
 			
 			foreach( JValue promoJson in pJson )
@@ -142,6 +142,7 @@ namespace EVDAFEN
 						pPromo.Image = pWWW.texture;
 						SaveCachedImage(pPromo);
 						AddPromo(pPromo);
+						RemoveExpiredPromos();
 						SavePromosToCache();
 						return;
 					}
@@ -201,12 +202,11 @@ namespace EVDAFEN
 		
 		void RemoveExpiredPromos()
 		{
-			DateTime now = DateTime.Now;
+			DateTime now = DateTime.UtcNow;
 			
 			int i = 0;
 			while ( i < _activePromos.Count )
 			{
-				// EndTime is compared with local time, not UTC.
 				if (_activePromos[i].EndTime < now )
 				{
 					_activePromos.RemoveAt(i);
