@@ -798,7 +798,7 @@ namespace Quaravel
 		/// <returns>An <see cref="Quaravel.Async.Async"/> operation</returns>
 		public Async RefreshAccessToken()
 		{
-			// A failed or invalid refresh leaves the current token in place here.
+			// A failed or invalid refresh discards the current token.
 			return Backend.RefreshAccessToken()
 			.Then((AccessToken arg) => {
 				if (arg.IsValid) {
@@ -806,6 +806,8 @@ namespace Quaravel
 					if (!_userManager.HasLocalUserInfo) {
 						Users.GetLocalUser();
 					}
+				} else {
+					DiscardAccessToken();
 				}
 			});
 		}

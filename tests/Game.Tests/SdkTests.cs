@@ -60,6 +60,13 @@ namespace Game.Tests
 
 			Assert.Equal(AuthorizationResult.Denied, SignIn(connect, "ann", "wrong"));
 			Assert.False(connect.IsAuthorized);
+
+			// A refresh that fails, the server being down, discards the token.
+			SignIn(connect, "ann");
+			TestWorld.Server.Stop();
+			Async refresh = connect.RefreshAccessToken();
+			TestWorld.Wait(() => refresh.IsCompleted);
+			Assert.False(connect.IsAuthorized);
 		}
 
 		[Fact]
