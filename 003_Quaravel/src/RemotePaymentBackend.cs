@@ -100,9 +100,8 @@ public class RemotePaymentBackend : IPaymentBackend
 
                 JValue transaction = pResponse.Payload["transaction"];
 
-                // Only an array of zero or one transactions passes this check. An empty array
-                // still reaches AsList[0] below when verified is true or false.
-                if (!transaction.IsArray || transaction.AsList.Count > 1)
+                // Only an array of exactly one transaction passes this check.
+                if (!transaction.IsArray || transaction.AsList.Count != 1)
                 {
                     Debug.LogError("Payload did not contain expected value, unable to retrieve receipt verification result");
                     Debug.Log("Payload: " + pResponse.Payload.ToString());

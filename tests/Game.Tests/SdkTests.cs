@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Text;
 using System.Text.Json.Nodes;
 using Quaravel;
 using Quaravel.DeltaDNA;
@@ -149,6 +151,15 @@ namespace Game.Tests
 			string later = Purchase("coins500", ann);
 			Assert.Equal(ReceiptVerificationResult.Error, Pay(connect, later, PurchaseSignature.Sign(later)));
 			Assert.Equal(1, payments.NumberOfUnreconciledProducts);
+
+			// A server that answers with no transaction: the retry is an error, and the purchase still kept.
+			HttpListener empty = new HttpListener();
+			empty.Prefixes.Add(server.BaseUrl + "/");
+			empty.Start();
+			empty.GetContextAsync().ContinueWith(c => c.Result.Response.Close(Encoding.UTF8.GetBytes("{\"verified\":true,\"transaction\":[]}"), false));
+			Assert.Equal(ReceiptVerificationResult.Error, TestWorld.Wait(payments.ReconcileGoogleIAPProducts()).Single().Result);
+			Assert.Equal(1, payments.NumberOfUnreconciledProducts);
+			empty.Close();
 
 			server.Start();
 			ReconcileGoogleIAPProductAttempt attempt = TestWorld.Wait(payments.ReconcileGoogleIAPProducts()).Single();
