@@ -70,6 +70,7 @@ namespace Quaravel
 
 	            if (pType == MarketingEventType.AuthorizationSuccess)
 	            {
+	                SendAppsflyerConnectSucceededEvent();
 	                // On success the event waits for the account type and is sent only if both the
 	                // local user and its info exist, so it is dropped when either is null.
 	                _userManager.GetLocalUser().Wait(pLocalUser =>
