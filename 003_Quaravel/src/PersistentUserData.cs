@@ -203,9 +203,9 @@ public class PersistentUserData
     /// <param name="key">Key.</param>
     public void DeleteCustomData(string key)
     {
-        // Unlike the store methods, deleting does not save; the removal is only persisted by a
-        // later Save.
+        // Like the store methods, deleting saves immediately.
         _store.Delete(CustomDataPrefix + key);
+        Save();
     }
 
 #endregion
