@@ -65,7 +65,7 @@ namespace Quaravel.Marketing {
                 string fbAdgroupName = conversionData.ContainsKey("adgroup") ? conversionData["adgroup"].StringValue : string.Empty;
                 string fbAdgroupID = conversionData.ContainsKey("adgroup_id") ? conversionData["adgroup_id"].StringValue : string.Empty;
                 string fbCampaignID = conversionData.ContainsKey("campaign_id") ? conversionData["campaign_id"].StringValue : string.Empty;
-                string fbAdsetName = conversionData.ContainsKey("Adset") ? conversionData["Adset"].StringValue : string.Empty;
+                string fbAdsetName = conversionData.ContainsKey("adset") ? conversionData["adset"].StringValue : string.Empty;
                 string fbAdsetID = conversionData.ContainsKey("adset_id") ? conversionData["adset_id"].StringValue : string.Empty;
                 string fbAdID = conversionData.ContainsKey("ad_id") ? conversionData["ad_id"].StringValue : string.Empty;
 
