@@ -56,13 +56,12 @@ namespace Quaravel.DebugTools
 			GUIStyle style = _baseStyle.GetStyle(1);
 			GUIContent content = new GUIContent(Settings.Text);
 			float selectedHeight = style.CalcHeight(content, Width);
-			// Height only grows to fit longer text and never drops below 150, so a row keeps its
-			// largest height until the text fits within 150 again.
-			if(selectedHeight > Height)
+			// Height fits the text and never drops below 150.
+			if(selectedHeight > _originalHeight)
 			{
 				Height = selectedHeight;
 			}
-			else if(selectedHeight < _originalHeight)
+			else
 			{
 				Height = _originalHeight;
 			}
