@@ -53,9 +53,8 @@ namespace Quaravel.DebugTools
 				var imageSize = imageRect.height * 0.75f;
 				// Puts the icon 200 pixels left of the right edge so it stays clear of the arrow.
 				imageRect.x += imageRect.width - (imageSize + 200);
-				// Centres the icon vertically, since the leftover height is a quarter of the row
-				// and 0.125 of the icon is close to half of that.
-				imageRect.y += (imageSize) * 0.125f;
+				// Centres the icon vertically in the row's leftover height.
+				imageRect.y += (imageRect.height - imageSize) * 0.5f;
 				imageRect.width = imageRect.height = imageSize;
 				GUI.DrawTexture(imageRect, Settings.Texture);
 			}
