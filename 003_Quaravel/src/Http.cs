@@ -12,7 +12,7 @@ namespace Quaravel
         public delegate void URLHandler(bool pSuccess, UnityEngine.WWW pWWW);
 
         private const string UrlEncodeReservedCharacters   = "!*'();:@&=+$,/?#[]";
-        private const string UrlEncodeUnreservedCharacters = "abcdefghijklmnopqrstuvwxyzABCEFGHIJKLMNOPQRSTUVWXYZ0123456789-_.~";
+        private const string UrlEncodeUnreservedCharacters = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789-_.~";
 
         private const float _wwwTimeOutInSeconds = 30f;
         private const int _maxTimeoutIterations = 3;
