@@ -103,8 +103,8 @@ public class FriendScoreOrganizer : MonoBehaviour
 
     bool WouldIconBeInPreviewStack(LeaderboardEntry pEntry)
     {
-        // True when the friend's floor maps above the organizer's own height in the menu camera.
-        return GetInterfacePointForEntry(pEntry) > transform.position.y;
+        // True when the marker would sit in the preview stack, by UpdateIndicatorPositions' test.
+        return GetInterfacePointForEntry(pEntry) > -PreviewStackSpacing;
     }
 
     /// <summary>
