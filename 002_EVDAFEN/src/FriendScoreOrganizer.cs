@@ -30,6 +30,7 @@ public class FriendScoreOrganizer : MonoBehaviour
         {
             // The scores arrive later, so the list stays null until then and no icons are
             // generated; RefillIcons checks for null.
+            _allSortedEntries = null;
             QuaravelManager.Instance.GetScores(HighscoreCategory.FLOOR, LeaderboardViewType.Contacts).Wait((List<LeaderboardEntry> entries) =>
             {
                 _allSortedEntries = entries;

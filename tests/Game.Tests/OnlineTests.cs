@@ -219,6 +219,16 @@ namespace Game.Tests
 				TestWorld.Wait(() => gameCamera.WorldToScreenPoint(third.transform.position).y < 80f);
 				Assert.Equal("Hud", Menu);
 				Assert.Equal(gameCamera.WorldToScreenPoint(third.transform.position).y, menuCamera.WorldToScreenPoint(bob.transform.position).y, 1);
+
+				// A friend at floor 2 joins; the next round's stack holds the two lowest of the new list
+				// (ann's own best is now this round's).
+				SignUp(session, "dan", "d", floors, 2);
+				TestWorld.Wait(() => Menu == "Rescue", 2000);
+				c.Execute("wait 30");
+				c.Click("No");
+				c.Click("PlayAgain");
+				c.Execute("wait 10");
+				Assert.Equal(new[] { "2", "3" }, UnityEngine.Object.FindObjectsOfType<FriendScoreIndicator>().OrderBy(m => m.transform.position.y).Select(m => m.ScoreText.text));
 			}
 		}
 
