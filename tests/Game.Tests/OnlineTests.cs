@@ -206,6 +206,9 @@ namespace Game.Tests
 				// The daily reward is boosted by one token a friend.
 				Assert.Equal("3", Text("FriendBoostPopup(Clone)/Amount"));
 				c.Click("OK");
+				// The first menu checked three times (at sign-in and at two enables): the next reports no one.
+				c.Load("Menu");
+				Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<TickerMessage>().Length);
 
 				GameController game = PlayRound(c);
 				// Above the view, the markers wait stacked in the corner, lowest floor lowest; from floor
@@ -229,6 +232,7 @@ namespace Game.Tests
 				c.Click("PlayAgain");
 				c.Execute("wait 10");
 				Assert.Equal(new[] { "2", "3" }, UnityEngine.Object.FindObjectsOfType<FriendScoreIndicator>().OrderBy(m => m.transform.position.y).Select(m => m.ScoreText.text));
+
 			}
 		}
 

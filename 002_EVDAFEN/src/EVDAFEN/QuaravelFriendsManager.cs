@@ -148,7 +148,7 @@ namespace EVDAFEN
                 if (pFriend.Score > localUserLatestScore)
                 {
                     // Starting from a count of 0, a friend who passes the player is reported on
-                    // four loads. On the fourth, the count resets and their score is saved. From
+                    // three loads. On the third, the count resets and their score is saved. From
                     // then on the saved score is above the player's, so they are not reported
                     // again until a later load finds them back at or below the player's score.
                     if (ShownFriendBeatYouEnoughtTimes(pFriend))
@@ -169,7 +169,7 @@ namespace EVDAFEN
                 PersistentStore.GetInstance(PersistentFriendsNumTimesShownKey + QuaravelManager.Instance.UserInfo.UserId).GetInt(
                     pFriend.User.UserId.ToString());
             // The count is reset so the next overtake starts a fresh run of reports.
-            if (times >= TimesToShowBeaten)
+            if (times + 1 >= TimesToShowBeaten)
             {
                 //finished
                 PersistentStore.GetInstance(PersistentFriendsNumTimesShownKey + QuaravelManager.Instance.UserInfo.UserId).
