@@ -191,6 +191,7 @@ public class MenuMain : MonoBehaviour
         }
 
         int friendsGotten = 0;
+        int friendsToGet = EVDAFEN.QuaravelFriendsManager.Instance.FriendsWhoBeatYourScore.Count;
         int load = ++_friendsLoad;
         for (int i = 0; i < EVDAFEN.QuaravelFriendsManager.Instance.FriendsWhoBeatYourScore.Count; ++i)
         {
@@ -212,9 +213,9 @@ public class MenuMain : MonoBehaviour
                     // Counts completed avatar callbacks, which may finish in any order; the
                     // standard hints are added after the friends' messages once every one is in.
                     friendsGotten++;
-                    // Compares against the live list count, so if the list changes while requests
-                    // are pending this check may never match.
-                    if (friendsGotten == EVDAFEN.QuaravelFriendsManager.Instance.FriendsWhoBeatYourScore.Count)
+                    // Compares against the count the loop started with, since a later load may
+                    // clear and refill the list while requests are pending.
+                    if (friendsGotten == friendsToGet)
                     {
                         ClearAndAddStandardTickerMessages(false);
                     }

@@ -233,6 +233,15 @@ namespace Game.Tests
 				c.Execute("wait 10");
 				Assert.Equal(new[] { "2", "3" }, UnityEngine.Object.FindObjectsOfType<FriendScoreIndicator>().OrderBy(m => m.transform.position.y).Select(m => m.ScoreText.text));
 
+				// eve passes ann: her last report comes at the next menu's first check, the second
+				// finds no one, and the hints still follow her message.
+				SignUp(session, "eve", "e", floors, 30);
+				c.Load("Menu");
+				c.Load("Menu");
+				ticker = UnityEngine.Object.FindObjectsOfType<TickerMessage>().OrderBy(m => m.transform.localPosition.x)
+					.Select(m => m.GetComponent<tk2dTextMesh>().text).ToArray();
+				Assert.Equal(new[] { "eve beat your score with 30!" }, ticker.Take(1));
+				Assert.Equal(9, ticker.Length);
 			}
 		}
 
