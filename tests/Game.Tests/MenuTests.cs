@@ -189,6 +189,11 @@ namespace Game.Tests
 				s.Commands.Key("Escape", 0);
 
 				PostScores(s.Server.BaseUrl, "bob", 80, 1500, 9);
+				// The last round was on this date four years ago: not today either.
+				PersistentStore played = PersistentStore.GetInstance(PlayerStats.LastPlayedPersistantStorageKey);
+				played.Set("year", DateTime.UtcNow.Year - 4);
+				played.Set("month", DateTime.UtcNow.Month);
+				played.Set("day", DateTime.UtcNow.Day);
 				s.Commands.Click("Quaravel");
 				s.Commands.Click("OK");
 				s.Commands.Click("Highscore");

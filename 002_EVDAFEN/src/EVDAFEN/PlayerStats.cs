@@ -60,8 +60,8 @@ namespace EVDAFEN
 				if (m == 0) return false;
 				int d = PersistentStore.GetInstance(LastPlayedPersistantStorageKey).GetInt("day");
 				DateTime n = DateTime.UtcNow;
-				// Matches on UTC day and month only.
-				return n.Day == d && n.Month == m;
+				// Matches on UTC day, month and year.
+				return n.Day == d && n.Month == m && n.Year == PersistentStore.GetInstance(LastPlayedPersistantStorageKey).GetInt("year");
 			}
 		}
 		public static bool PlayedThisWeek
