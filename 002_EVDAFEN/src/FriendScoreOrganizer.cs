@@ -30,6 +30,7 @@ public class FriendScoreOrganizer : MonoBehaviour
         {
             // The scores arrive later, so the list stays null until then and no icons are
             // generated; RefillIcons checks for null.
+            _allSortedEntries = null;
             QuaravelManager.Instance.GetScores(HighscoreCategory.FLOOR, LeaderboardViewType.Contacts).Wait((List<LeaderboardEntry> entries) =>
             {
                 _allSortedEntries = entries;
@@ -103,8 +104,8 @@ public class FriendScoreOrganizer : MonoBehaviour
 
     bool WouldIconBeInPreviewStack(LeaderboardEntry pEntry)
     {
-        // True when the friend's floor maps above the organizer's own height in the menu camera.
-        return GetInterfacePointForEntry(pEntry) > transform.position.y;
+        // True when the marker would sit in the preview stack, by UpdateIndicatorPositions' test.
+        return GetInterfacePointForEntry(pEntry) > -PreviewStackSpacing;
     }
 
     /// <summary>

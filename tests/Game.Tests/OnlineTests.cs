@@ -206,6 +206,9 @@ namespace Game.Tests
 				// The daily reward is boosted by one token a friend.
 				Assert.Equal("3", Text("FriendBoostPopup(Clone)/Amount"));
 				c.Click("OK");
+				// The first menu checked three times (at sign-in and at two enables): the next reports no one.
+				c.Load("Menu");
+				Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<TickerMessage>().Length);
 
 				GameController game = PlayRound(c);
 				// Above the view, the markers wait stacked in the corner, lowest floor lowest; from floor
@@ -219,6 +222,26 @@ namespace Game.Tests
 				TestWorld.Wait(() => gameCamera.WorldToScreenPoint(third.transform.position).y < 80f);
 				Assert.Equal("Hud", Menu);
 				Assert.Equal(gameCamera.WorldToScreenPoint(third.transform.position).y, menuCamera.WorldToScreenPoint(bob.transform.position).y, 1);
+
+				// A friend at floor 2 joins; the next round's stack holds the two lowest of the new list
+				// (ann's own best is now this round's).
+				SignUp(session, "dan", "d", floors, 2);
+				TestWorld.Wait(() => Menu == "Rescue", 2000);
+				c.Execute("wait 30");
+				c.Click("No");
+				c.Click("PlayAgain");
+				c.Execute("wait 10");
+				Assert.Equal(new[] { "2", "3" }, UnityEngine.Object.FindObjectsOfType<FriendScoreIndicator>().OrderBy(m => m.transform.position.y).Select(m => m.ScoreText.text));
+
+				// eve passes ann: her last report comes at the next menu's first check, the second
+				// finds no one, and the hints still follow her message.
+				SignUp(session, "eve", "e", floors, 30);
+				c.Load("Menu");
+				c.Load("Menu");
+				ticker = UnityEngine.Object.FindObjectsOfType<TickerMessage>().OrderBy(m => m.transform.localPosition.x)
+					.Select(m => m.GetComponent<tk2dTextMesh>().text).ToArray();
+				Assert.Equal(new[] { "eve beat your score with 30!" }, ticker.Take(1));
+				Assert.Equal(9, ticker.Length);
 			}
 		}
 
