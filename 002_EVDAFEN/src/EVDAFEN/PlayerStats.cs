@@ -58,10 +58,11 @@ namespace EVDAFEN
 				// A month of 0 means no date has been stored yet, so the check is false without
 				// reading the day.
 				if (m == 0) return false;
+				int y = PersistentStore.GetInstance(LastPlayedPersistantStorageKey).GetInt("year");
 				int d = PersistentStore.GetInstance(LastPlayedPersistantStorageKey).GetInt("day");
 				DateTime n = DateTime.UtcNow;
 				// Matches on UTC day, month and year.
-				return n.Day == d && n.Month == m && n.Year == PersistentStore.GetInstance(LastPlayedPersistantStorageKey).GetInt("year");
+				return n.Day == d && n.Month == m && n.Year == y;
 			}
 		}
 		public static bool PlayedThisWeek
