@@ -6,6 +6,7 @@ using System.Text;
 using System.Text.Json.Nodes;
 using Quaravel;
 using Quaravel.DeltaDNA;
+using Quaravel.JSON;
 using StandIn.Server;
 using UnityEngine;
 using Xunit;
@@ -25,11 +26,13 @@ namespace Game.Tests
 			Assert.Equal("towergame-desktop", connect.ClientId);
 			string id = "SoldeNo." + connect.ClientId;
 			PersistentStore.GetInstance(id).Set("kept", 42);
+			PersistentStore.GetInstance(id).Set("id", new JValue(9007199254740993L));
 
 			EngineHost.Quit();
 			EngineHost.Reset(TestWorld.Data);
 			PersistentStore.ClearCache();
 			Assert.Equal(42, PersistentStore.GetInstance(id).GetInt("kept"));
+			Assert.Equal("9007199254740993", PersistentStore.GetInstance(id).GetString("id"));
 
 			byte[] blob = Convert.FromBase64String(PlayerPrefs.GetString("Quaravel." + id));
 			blob[blob.Length - 1] ^= 1;

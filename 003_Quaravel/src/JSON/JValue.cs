@@ -55,8 +55,8 @@ namespace Quaravel.JSON
 
         public JValue(long pNumber)
         {
-            // Integers from the int and long overloads stay exact as a boxed long, but Format
-            // still writes them through DoubleValue.
+            // Integers from the int and long overloads stay exact as a boxed long, and Format
+            // writes them as such.
             _value = pNumber;
             _longValue = pNumber;
             _type = Type.Number;
@@ -548,7 +548,10 @@ namespace Quaravel.JSON
                     break;
 
                 case Type.Number:
-                    pStringBuilder.Append(pValue.DoubleValue.Value.ToString(CultureInfo.InvariantCulture));
+                    if (pValue._value is long)
+                        pStringBuilder.Append(((long) pValue._value).ToString(CultureInfo.InvariantCulture));
+                    else
+                        pStringBuilder.Append(pValue.DoubleValue.Value.ToString(CultureInfo.InvariantCulture));
                     break;
 
                 case Type.String:
