@@ -284,6 +284,7 @@ namespace Game.Tests
 			stats.Set("fall", 40, StatsManager.TYPE.INT, StatsManager.SORT.MIN);
 			stats.Set("fall", 12, StatsManager.TYPE.INT, StatsManager.SORT.MIN);
 			Assert.True(stats.IsRecord("floors"));
+			Assert.Equal("01:25", stats.GetLast("time"));
 			Assert.False(stats.IsRecord("floors"));
 			EngineHost.Pause(true);
 

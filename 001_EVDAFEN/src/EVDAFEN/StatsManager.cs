@@ -165,7 +165,7 @@ public class StatsManager
 		{
 			case SORT.ACCUMULATE:
 				this._statistics[ id ].best = Mathf.Max(_statistics[id].best, _statistics[id].best + value);
-				this._statistics[ id ].last = Mathf.Max(_statistics[id].last, value);
+				this._statistics[ id ].last = Mathf.Max(_statistics[id].last, _statistics[id].last + value);
 				break;
 				
 			case SORT.MAX:
