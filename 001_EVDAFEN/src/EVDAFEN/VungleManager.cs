@@ -36,9 +36,9 @@ namespace EVDAFEN
 			{
 				if (_instance == null)
 				{
-					// _instance is private and assigned only here, so the default instance is
-					// always a VungleManagerIOS, whatever the platform.
-					_instance = new VungleManagerIOS();
+					// _instance is private and assigned only here: the Android back end on Android,
+					// else a VungleManagerIOS.
+					_instance = Application.platform == RuntimePlatform.Android ? (VungleManager)new VungleManagerAndroid() : new VungleManagerIOS();
 				}
 				return _instance;
 			}
